@@ -1,0 +1,32 @@
+public class CommandBase
+{
+    internal static MessageStructure CreateMessageStructure()
+    {
+        MessageStructure command = new MessageStructure();
+        return command;
+    }
+
+    internal static MessageStructure CreateMessageStructureWithToken()
+    {
+        MessageStructure cmd = CreateMessageStructure();
+        cmd.t = UserInfo.getToken();
+
+        return cmd;
+    }
+
+    internal static MessageStructure CreateMessageStructureWithToken(string command)
+    {
+        MessageStructure cmd = CreateMessageStructureWithToken();
+        cmd.command = command;
+
+        return cmd;
+    }
+
+    internal static MessageStructure CreateMessageStructureWithTokenAndNullMessage(string command)
+    {
+        MessageStructure cmd = CreateMessageStructureWithToken(command);
+        cmd.m = string.Empty;
+
+        return cmd;
+    }
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using System.Collections;
+using System.IO;
+
+public class OnlineUpdate : MonoBehaviour {
+	private WWW w;
+
+	void Start () 
+	{
+		string remote_xml = "http://javadl.sun.com/webapps/download/AutoDL?BundleId=90217";
+
+		// The coroutine assigns w before its first yield, so w is set before the first poll one
+		// second later.
+		StartCoroutine(OnlineUpdateReource(remote_xml));
+		InvokeRepeating("CheckProcess",1f, 1f);
+
+	}
+	void CheckProcess()
+	{
+		if (w.error != null) 
+		{
+			Debug.Log("Download Error: " + w.error);
+		}
+
+		if (!w.isDone)
+		{
+			UISlider p = GameObject.Find("ProcessBar").GetComponent<UISlider>();
+			p.value = w.progress;
+		}
+		else 
+		{
+			// Clearing w and cancelling the repeat stop later polls from reading a null download.
+			File.WriteAllBytes(string.Empty,w.bytes);
+			w = null;
+			Debug.Log("is done.");
+			CancelInvoke("CheckProcess");
+			Debug.Log("repeat task has been cancelled.");
+		}
+
+	}
+	void Update () {
+
+	}
+
+	public IEnumerator OnlineUpdateReource(string url)
+	{
+		w = new WWW(url);
+		yield return w;
+	}
+
+}

@@ -1,0 +1,6 @@
+using Mono.Data.Sqlite;
+using LitJson;
+
+public class UserDao
+{
+} 

@@ -1,0 +1,8 @@
+using Mono.Data.Sqlite;
+using LitJson;
+using UnityEngine;
+
+public class WeaponDao
+{
+	
+}
