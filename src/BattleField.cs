@@ -348,13 +348,13 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
                 }
                 else
                 {
-                    if (loot.Material < 5 && GameUtils.IsSellAble(loot))
+                    if ((int)loot.Material < 5 && GameUtils.IsSellAble(loot))
                     {
                         gold += loot.Value();
                         AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000],装备被自动卖出，获得" + gold + " 铜币。[-]");
                         loot = null;
                     }
-                    else if (loot.Material < 5 && Swordman.Instance.IsGearRepoFull())
+                    else if ((int)loot.Material < 5 && Swordman.Instance.IsGearRepoFull())
                     {
                         gold += loot.Value();
                         AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000]由于超过装备库上限装备被自动卖出，获得" + gold + " 铜币。[-]");

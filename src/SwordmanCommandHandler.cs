@@ -68,6 +68,10 @@ public class SwordmanCommandHandler
                 {
                     return BuyPvpCoin(msg);
                 }
+            case (7):
+                {
+                    return BuyBossCoin(msg);
+                }
             case (GET_PVP_STATE):
                 {
                     return GetPvpState(msg);
