@@ -89,3 +89,10 @@ namespace UnityEngine
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum KeyCode { None, Escape, Return, Space }
 }
+
+// The engine's UI namespace: Stage.cs imports it and uses nothing of it. A namespace of a referenced
+// assembly exists only through a type, hence this empty one.
+namespace UnityEngine.UI
+{
+    internal static class Imported { }
+}
