@@ -1,0 +1,4 @@
+public class User
+{
+    public static string id;
+}
