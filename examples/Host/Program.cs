@@ -17,7 +17,7 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
     static object it;
 
@@ -28,16 +28,7 @@ static class Program
         string streaming = args.Length > 1 ? args[1] : FindUp("data/StreamingAssets");
         EngineHost.Configure(Path.GetFullPath(persistent), Path.GetFullPath(streaming));
 
-        EngineHost.RegisterScene("GameLanucher", root => root.AddComponent<GameLanucher>());
-        EngineHost.RegisterScene("Welcome", root => { root.AddComponent<Welcome>(); root.AddComponent<GameWelcome>(); });
-        EngineHost.RegisterScene("RegisterNewPlayer", root => root.AddComponent<RegisterNewPlayer>());
-        EngineHost.RegisterScene("GameMaster", root =>
-        {
-            root.AddComponent<GameMaster>();
-            root.transform.Find("BattleField").gameObject.AddComponent<BattleField>();
-            root.transform.Find("DashBoard").gameObject.AddComponent<DashBoard>();
-        });
-        EngineHost.RegisterScene("Xiulian", root => root.AddComponent<Xiulian>());
+        RegisterScenes();
         Application.LoadLevel("GameLanucher");
 
         Queue<string> input = new Queue<string>();
@@ -80,6 +71,21 @@ static class Program
             }
         }
         EngineHost.Tick();
+    }
+
+    // The scene table: scene name -> the scripts on its "UI Root" object and children.
+    public static void RegisterScenes()
+    {
+        EngineHost.RegisterScene("GameLanucher", root => root.AddComponent<GameLanucher>());
+        EngineHost.RegisterScene("Welcome", root => { root.AddComponent<Welcome>(); root.AddComponent<GameWelcome>(); });
+        EngineHost.RegisterScene("RegisterNewPlayer", root => root.AddComponent<RegisterNewPlayer>());
+        EngineHost.RegisterScene("GameMaster", root =>
+        {
+            root.AddComponent<GameMaster>();
+            root.transform.Find("BattleField").gameObject.AddComponent<BattleField>();
+            root.transform.Find("DashBoard").gameObject.AddComponent<DashBoard>();
+        });
+        EngineHost.RegisterScene("Xiulian", root => root.AddComponent<Xiulian>());
     }
 
     static string FindUp(string relative)
