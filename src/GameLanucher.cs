@@ -43,6 +43,7 @@ public class GameLanucher : MonoBehaviour
 	{
 		_ProcessPanel.SetActive (false);
 		Init ();
+		CheckFristRun ();
 	}
 	
 	/**

@@ -32,6 +32,7 @@ public class GameWelcome : MonoBehaviour {
 			( new UITips()).show("提示", "登陆失败！");
 			return;
 		}
+		GetComponent<Welcome>().ShowLoginServer();
 	}
 	void Start () {
 		// Relies on Awake having already set bg, since Unity runs Awake before Start.
