@@ -1,0 +1,195 @@
+// Stand-in for the game's server (not the real one): one player's state, kept in memory only.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace StandIn
+{
+    /// <summary>
+    /// A gear as its code "guid,gearID,type,type2,enhance,jewellery" (Gear.ToCode).
+    /// </summary>
+    class GearItem
+    {
+        public int Guid, Id, Type, Type2, Enhance, Jewel;
+
+        public static GearItem Parse(string code)
+        {
+            int[] v = new int[6];
+            string[] parts = (code ?? string.Empty).Split(',');
+            for (int i = 0; i < v.Length && i < parts.Length; i++)
+            {
+                int.TryParse(parts[i].Trim(), out v[i]);
+            }
+            return new GearItem { Guid = v[0], Id = v[1], Type = v[2], Type2 = v[3], Enhance = v[4], Jewel = v[5] };
+        }
+
+        public override string ToString()
+        {
+            return Guid + "," + Id + "," + Type + "," + Type2 + "," + Enhance + "," + Jewel;
+        }
+    }
+
+    class Profile
+    {
+        public int Uid;
+        public bool Bot;
+        public string Name = string.Empty;
+        public int School = 1, Map = 1, Step = 1, Root, MaxGear = 50, Day;
+        public long Exp, Cash = 200, Coin = 2000, Power = 200, BossCoin = 1, PvpCoin = 5;
+        public long Godpoint, Meridians, Transmigration, Paid, AlchemyExp;
+        public int Elo = 1000, BuyBossTimes, BuyFastTimes, AlchemyFree = 3, NextGuid = 1;
+        public string AutoSale = "0,0,0,0,0";
+        public List<GearItem> Gears = new List<GearItem>();
+        public string[] Equip = NewStrings(14);
+        public SortedDictionary<string, int> Items = new SortedDictionary<string, int>(StringComparer.Ordinal);
+        public int[] Jinmai = new int[9], Roads = new int[9], Ep = new int[12];
+        public int[] PetList = new int[4], PetExp = new int[4];
+        public int Pet;
+        public string[] PetEquips = NewStrings(8);
+        public string[] Skills = { "0,-1,-1,-1,-1", "0,-1,-1,-1,-1", "0,-1,-1,-1,-1" };
+        public List<int> ExtSkills = new List<int>();
+        public int SkillGroup;
+        public JsonData Treasure = JsonMapper.ToObject("{\"treasureId\":0,\"treasureList\":[0,0,0,0],\"treasureExp\":[0,0,0,0],\"useTime\":0,\"powerHave\":0,\"ability\":[]}");
+        /// <summary>Mails not yet fetched by u001 (all keep their giftId until claimed).</summary>
+        public List<JsonData> NewMails = new List<JsonData>();
+        public Dictionary<string, JsonData> Gifts = new Dictionary<string, JsonData>();
+        public HashSet<string> UsedCodes = new HashSet<string>();
+        /// <summary>Last PvpState JSON the client uploaded with w030.</summary>
+        public JsonData PvpState;
+        public string RewardId = string.Empty;
+        public long LastSeen, OfflineSecs;
+        /// <summary>Cultivation partner: a uid, -1 for the stand-in's own partner, 0 for none.</summary>
+        public int Partner, Tries;
+        public bool PartnerLeft;
+        public List<string> PartnerMsgs = new List<string>();
+
+        static string[] NewStrings(int n)
+        {
+            string[] a = new string[n];
+            for (int i = 0; i < n; i++) a[i] = string.Empty;
+            return a;
+        }
+
+        /// <summary>GameUtils.GetLevel: level L starts at 50 * L * (L - 1) exp.</summary>
+        public int Level
+        {
+            get
+            {
+                int lv = 1;
+                while (lv < 150 && Exp >= 50L * lv * (lv + 1)) lv++;
+                return lv;
+            }
+        }
+
+        /// <summary>GameUtils.GetVip over the paid total "pd".</summary>
+        public int Vip
+        {
+            get
+            {
+                int[] paid = { 10, 100, 500, 1000, 2000 };
+                int v = 0;
+                while (v < paid.Length && Paid >= paid[v]) v++;
+                return v;
+            }
+        }
+
+        public int Item(string id)
+        {
+            int n;
+            return Items.TryGetValue(id, out n) ? n : 0;
+        }
+
+        /// <summary>Adds (or with a negative count takes) consumables, never below 0.</summary>
+        public void AddItem(string id, int n)
+        {
+            Items[id] = Math.Max(0, Item(id) + n);
+        }
+
+        /// <summary>Gives the gear a new guid; consumables (ids &gt;= 30000) go to Items, the rest to
+        /// the backpack.</summary>
+        public GearItem Take(GearItem g)
+        {
+            g.Guid = NextGuid++;
+            if (g.Id >= 30000)
+            {
+                AddItem(g.Id.ToString(), 1);
+            }
+            else
+            {
+                Gears.Add(g);
+            }
+            return g;
+        }
+
+        public GearItem FindGear(int guid)
+        {
+            return Gears.Find(g => g.Guid == guid);
+        }
+
+        /// <summary>Daily counters: purchases reset, PvP and boss coins refilled.</summary>
+        public void NewDay()
+        {
+            int today = DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear;
+            if (Day == today) return;
+            Day = today;
+            BuyBossTimes = BuyFastTimes = 0;
+            AlchemyFree = 3;
+            PvpCoin = Math.Max(PvpCoin, 5);
+            BossCoin = Math.Max(BossCoin, 1);
+        }
+
+        /// <summary>The treasure object, with the unlocks the client applies itself (level 20, VIP).</summary>
+        public JsonData TreasureJson()
+        {
+            if (Level >= 20) Treasure["treasureList"][0] = 1;
+            if (Vip > 0) Treasure["treasureList"][2] = 1;
+            return Treasure;
+        }
+
+        public JsonData SkillJson()
+        {
+            return GameServer.J("s", Skills, "e", ExtSkills, "ed", SkillGroup);
+        }
+
+        /// <summary>PvP rank-list entry "name#head#power#lv" (PvpRankItem.Load).</summary>
+        public string RankLine()
+        {
+            return Name + "#" + School + "#" + BattlePower() + "#" + Level;
+        }
+
+        public int BattlePower()
+        {
+            return PvpState != null ? Content.Int(PvpState, "power") : Level * 50;
+        }
+
+        /// <summary>
+        /// The PvpState record (Pets.cs) of this player: the uploaded one, or one made from the level
+        /// for players that never uploaded and for the stand-in's own fighters. Keys are the field
+        /// names that JsonMapper.ToObject&lt;PvpState[]&gt; fills.
+        /// </summary>
+        public JsonData PvpJson(int rank)
+        {
+            JsonData s = PvpState;
+            if (s == null)
+            {
+                int lv = Level;
+                s = new JsonData();
+                s["hp"] = s["maxHp"] = (200 + lv * 60).ToString();
+                s["atk"] = s["def"] = s["speed"] = s["skill"] = s["stamina"] = (10 + lv * 4).ToString();
+                s["minDex"] = (5 + lv * 2).ToString();
+                s["maxDex"] = (10 + lv * 3).ToString();
+                s["crt"] = s["dodge"] = s["hit"] = s["pvp"] = "0";
+                s["skills"] = GameServer.J("a", new[] { 0, 0, 0, 0, 0 })["a"];
+            }
+            s["uid"] = Uid;
+            s["rank"] = rank;
+            s["power"] = BattlePower();
+            s["school"] = School;
+            s["elo"] = Elo;
+            s["lv"] = Level.ToString();
+            s["battleUnitName"] = Name;
+            s["avator"] = School.ToString();
+            return s;
+        }
+    }
+}
