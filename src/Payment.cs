@@ -8,12 +8,6 @@ public class Payment : MonoBehaviour
 {
     private const string WAITTING_PLANE = "waitting_plane";
 
-    /// <summary>
-    /// LJSDK's onPaySuccess/onPayFail remove the plane; one that is never answered (not signed in
-    /// to the channel) goes after this many seconds.
-    /// </summary>
-    private const float WAITTING_TIMEOUT = 60f;
-
     public static void MakePayment(GameObject parent)
     {
         GameObject go = UILoader.load("Prefab/Payment", NGUITools.GetRoot(parent));
@@ -54,7 +48,6 @@ public class Payment : MonoBehaviour
         GameObject plane = new GameObject(WAITTING_PLANE);
         plane.transform.parent = NGUITools.GetRoot(gameObject).transform;
         plane.AddComponent<UILabel>().text = "正在等待支付结果……";
-        Destroy(plane, WAITTING_TIMEOUT);
     }
 
     public void Close()

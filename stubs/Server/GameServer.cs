@@ -252,7 +252,7 @@ namespace StandIn
             // SystemCommandHandler parses "slist" with JsonMapper.ToObject(msg["slist"].ToString()),
             // so the list travels as JSON text in a string.
             string slist = V(new[] { "1,电信一服,127.0.0.1," + Program.Port + ",0" }).ToJson();
-            return J("slist", slist, "t", Now(), "h", 1, "v", Program.GameVersion, "r", Program.ResourceVersion,
+            return J("slist", slist, "t", Now(), "h", 0, "v", Program.GameVersion, "r", Program.ResourceVersion,
                 "acc", "0", "a2", "100", "a456", new[] { 100, 100, 100 });
         }
 
