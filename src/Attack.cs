@@ -64,7 +64,7 @@ public class Attack {
 	public static Attack MakeAttactWithSkill(Attack att,int skillID){		
 		Skill sk; 
 		if(skillID>0){
-			sk = SkillDao.GetSkill(skillID);
+			sk = SkillDao.LoadSkill(skillID);
 			sk.name = "[CC0000]"+sk.name+"[-]";
 		}
 		else{
@@ -258,6 +258,7 @@ public class Attack {
 			att.Damage=att.GetDamage(3f);
 			// Scales by 0.9 to 1.1 of the hp field, not of Damage.
 			Dot d38 = Dot.MakeDot(Dot.DotType.Normal,Mathf.RoundToInt(Random.Range(0.9f,1.1f)*att.hp),1,sk.name);
+			att.Dot=d38;
 			break;
 		// Unknown ids keep the plain single-target defaults set above and only log.
 		default:

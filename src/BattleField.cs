@@ -109,6 +109,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
 
     private void PrepareToFight()
     {
+        sumSpeed = 0;
         LoadBattleEnemy();
         ResetPlayerUnit();
         SetupAttackOrder();
