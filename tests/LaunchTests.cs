@@ -1,0 +1,30 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class LaunchTests
+{
+    [Fact]
+    public void LaunchCopiesTheStartDatabaseImportsTheHotUpdateAndReachesWelcome()
+    {
+        using (World w = new World())
+        {
+            w.Launch();
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Swordman.sqlite")));
+            Assert.Equal(1, ConfigDao.getIntValue("resource_version"));
+            Assert.NotNull(StageDao.GetStage(1));
+            Assert.Equal("127.0.0.1", ServerDao.getRecommendServer().ip);
+        }
+    }
+
+    [Fact]
+    public void DeviceLoginCreatesACharacterAndTheBattleStarts()
+    {
+        using (World w = new World())
+        {
+            w.EnterGame();
+            w.RunUntil(() => GameObject.Find("UI Root/BattleField/battlelog").GetComponent<UITextList>().Lines.Count > 0
+                && string.Join("\n", GameObject.Find("UI Root/BattleField/battlelog").GetComponent<UITextList>().Lines).Contains("战斗胜利"), 60);
+        }
+    }
+}

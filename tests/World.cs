@@ -1,0 +1,161 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Mono.Data.Sqlite;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game's statics are shared, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The game as the host runs it: fresh device and streaming folders (the start database with its
+/// addresses pointed at this test's server), the host's scene table, and the server stand-in as a
+/// process on free ports.
+/// </summary>
+public sealed class World : IDisposable
+{
+    public readonly string Dir = Path.Combine(Path.GetTempPath(), "swordman-test-" + Guid.NewGuid().ToString("N"));
+    public readonly int Port = FreePort(), HttpPort = FreePort();
+    Process server;
+
+    public World(bool startServer = true, params string[] serverArgs)
+    {
+        EngineHost.Reset();
+        SocketManager.GetInstance().close();
+        DBManager.closeConnection();
+        Global.LAST_SERVER = 0;
+        UserInfo.uid = null;
+        string streaming = Path.Combine(Dir, "streaming");
+        Directory.CreateDirectory(streaming);
+        string db = Path.Combine(streaming, "Swordman.sqlite");
+        File.Copy(Path.Combine(Root, "data/StreamingAssets/Swordman.sqlite"), db);
+        using (SqliteConnection c = new SqliteConnection("Data Source=" + db))
+        {
+            c.Open();
+            SetConfig(c, "default_port", Port.ToString());
+            SetConfig(c, "update_server_address", "http://127.0.0.1:" + HttpPort + "/update");
+        }
+        EngineHost.Configure(Path.Combine(Dir, "device"), streaming);
+        Program.RegisterScenes();
+        if (startServer) StartServer(serverArgs);
+    }
+
+    static void SetConfig(SqliteConnection c, string key, string value)
+    {
+        using (SqliteCommand cmd = c.CreateCommand())
+        {
+            cmd.CommandText = "UPDATE config SET VALUE = @v WHERE KEY = @k";
+            cmd.Parameters.Add(new SqliteParameter("@v", value));
+            cmd.Parameters.Add(new SqliteParameter("@k", key));
+            cmd.ExecuteNonQuery();
+        }
+    }
+
+    public static string Root
+    {
+        get
+        {
+            for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "data/update"))) return d.FullName;
+            throw new Exception("repository root not found");
+        }
+    }
+
+    static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    public void StartServer(params string[] args)
+    {
+        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
+        ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --http-port " + HttpPort + " " + string.Join(" ", args))
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true
+        };
+        server = Process.Start(info);
+        server.StandardOutput.ReadLine(); // "game server on ..." once both listeners are up
+    }
+
+    public void StopServer()
+    {
+        if (server == null || server.HasExited) return;
+        server.Kill();
+        server.WaitForExit();
+    }
+
+    public void Tick()
+    {
+        EngineHost.Tick();
+        Thread.Sleep(5);
+    }
+
+    public void Run(double seconds)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (DateTime.Now < end) Tick();
+    }
+
+    public void RunUntil(Func<bool> done, double seconds = 30)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done())
+        {
+            if (DateTime.Now > end) throw new TimeoutException("condition not reached in " + seconds + " s");
+            Tick();
+        }
+    }
+
+    public static GameObject Find(string path)
+    {
+        return GameObject.Find(path);
+    }
+
+    public static string Text(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    public static void Tap(string path)
+    {
+        GameObject.Find(path).GetComponent<UIButton>().OnClick();
+    }
+
+    /// <summary>Launch: first-run copy, s001, hot update, up to the Welcome scene.</summary>
+    public void Launch()
+    {
+        Application.LoadLevel("GameLanucher");
+        RunUntil(() => Application.loadedLevelName == "Welcome");
+    }
+
+    /// <summary>Launch, device login and a new character, up to the first fight of GameMaster.</summary>
+    public void EnterGame()
+    {
+        Launch();
+        GameObject.Find("UI Root").GetComponent<GameWelcome>().TryLogin1();
+        RunUntil(() => Application.loadedLevelName == "RegisterNewPlayer");
+        Tick();
+        GameObject.Find("UI Root").GetComponent<RegisterNewPlayer>().StartToGame();
+        RunUntil(() => Application.loadedLevelName == "GameMaster");
+        Tick();
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        SocketManager.GetInstance().close();
+        DBManager.closeConnection();
+        StopServer();
+        try { Directory.Delete(Dir, true); } catch (IOException) { }
+    }
+}
