@@ -61,7 +61,7 @@ public sealed class World : IDisposable
         {
             for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
                 if (Directory.Exists(Path.Combine(d.FullName, "data/update"))) return d.FullName;
-            throw new Exception("repository root not found");
+            return Environment.GetEnvironmentVariable("SWORDMAN_ROOT") ?? ".";
         }
     }
 
@@ -77,7 +77,7 @@ public sealed class World : IDisposable
     public void StartServer(params string[] args)
     {
         string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
-        ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --http-port " + HttpPort + " " + string.Join(" ", args))
+        ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --http-port " + HttpPort + " --data \"" + Path.Combine(Root, "data/update") + "\" " + string.Join(" ", args))
         {
             UseShellExecute = false,
             RedirectStandardOutput = true
