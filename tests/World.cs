@@ -84,6 +84,8 @@ public sealed class World : IDisposable
         };
         server = Process.Start(info);
         server.StandardOutput.ReadLine(); // "game server on ..." once both listeners are up
+        Process p = server;
+        new Thread(() => p.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
     }
 
     public void StopServer()
