@@ -121,6 +121,7 @@ public class TreasureSelect : MonoBehaviour {
         }
         else {
             // When storage is full no countdown runs, and the label shows the cap text instead.
+            this.CancelInvoke("updateTime");
             _treasure.Find("Time/TimeLeft").GetComponent<UILabel>().text = "已达上限";
         }
         _treasure.Find("Time").gameObject.SetActive(true);
