@@ -27,4 +27,20 @@ public class LaunchTests
                 && string.Join("\n", GameObject.Find("UI Root/BattleField/battlelog").GetComponent<UITextList>().Lines).Contains("战斗胜利"), 60);
         }
     }
+
+    [Fact]
+    public void AGameVersionAboveOneAsksForTheUpgradeInsteadOfUpdating()
+    {
+        using (World w = new World(true, "--game-version", "2"))
+        {
+            Application.LoadLevel("GameLanucher");
+            w.RunUntil(() => World.Find("UI Root/UITips") != null);
+            Assert.Equal("版本升级", World.Text("UI Root/UITips/Title"));
+            Assert.Null(World.Find("UI Root/UITips/Cancel"));
+            Assert.Equal(0, ConfigDao.getIntValue("resource_version"));
+            World.Tap("UI Root/UITips/Confirm");
+            w.Tick();
+            Assert.True(EngineHost.QuitRequested);
+        }
+    }
 }
