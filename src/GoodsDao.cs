@@ -157,7 +157,7 @@ public class GoodsDao
                 int index = getRandomId(rates);
                 Goods selected = goods[index];
                 int baseId = selected.id;
-                if (i == discountId && mustGoods != null)
+                if (i == discountId && mustGoods != null && !goodsId.Contains(mustGoods.id))
                 {
                     selected = mustGoods;
                     baseId = mustGoods.id;
