@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -30,32 +29,10 @@ public class MapPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// PveMapItem sends it upwards once a map is chosen, and toasts on itself just before or after.
+	/// PveMapItem sends it upwards once a map is chosen.
 	/// </summary>
 	public void Exit()
 	{
-		StartCoroutine(Close());
-	}
-
-	/// <summary>
-	/// A frame later the item's toast moves to the root, so that it outlives the panel.
-	/// </summary>
-	private IEnumerator Close()
-	{
-		yield return null;
-		List<Transform> toasts = new List<Transform>();
-		foreach (Transform item in transform.Find("Grid"))
-		{
-			foreach (Transform t in item)
-			{
-				if (t.name == "TelsavanToast")
-					toasts.Add(t);
-			}
-		}
-		foreach (Transform t in toasts)
-		{
-			t.parent = NGUITools.GetRoot(gameObject).transform;
-		}
 		Destroy(gameObject);
 	}
 

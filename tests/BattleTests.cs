@@ -115,9 +115,9 @@ public class BattleTests : IDisposable
         OpenMap(1).ChallengeBoss();
         Assert.Equal("0", Swordman.Instance.BossCoin);
         w.RunUntil(() => World.Find("UI Root/MapPanel(Clone)") == null, 2);
-        Assert.Equal("下一场战斗将挑战首领：竹林恶霸", World.Text("UI Root/TelsavanToast"));    // outlives the panel
+        Assert.Equal("下一场战斗将挑战首领：竹林恶霸", World.Toast());    // outlives the panel
         OpenMap(1).ChallengeBoss();                    // no coin left: refused, nothing queued
-        Assert.Equal(TextResource.Instance.Text("battle.noBossCoin"), World.Text("UI Root/MapPanel(Clone)/Grid/Stage1/TelsavanToast"));
+        Assert.Equal(TextResource.Instance.Text("battle.noBossCoin"), World.Toast());
 
         w.RunUntil(() => World.Find("UI Root/StoryMode(Clone)") != null, 30);
         Assert.Contains("发现敌人 [-][0000FF]竹林恶霸", Log);
@@ -142,7 +142,7 @@ public class BattleTests : IDisposable
         second.SetMap();
         Assert.Equal(2, Swordman.Instance.MapID);
         w.RunUntil(() => World.Find("UI Root/MapPanel(Clone)") == null, 2);
-        Assert.Equal("关卡切换为：青石古道", World.Text("UI Root/TelsavanToast"));
+        Assert.Equal("关卡切换为：青石古道", World.Toast());
         w.RunUntil(() => Log.Contains("战斗胜利"), 20);
         Assert.Matches("发现敌人 \\[-\\]\\[0000FF\\](剑客|强盗)", Log);
         Swordman.Instance.MapID = 0;
@@ -237,7 +237,7 @@ public class BattleTests : IDisposable
         UILabel input = World.Find("UI Root/BattleField/battlelog/chatLog/chatInput/textWidget/text").GetComponent<UILabel>();
         GameObject send = Button("battlelog/chatLog/chatInput/sendButton");
         field.Action(send);
-        Assert.Equal("请输入文字", World.Text("UI Root/BattleField/TelsavanToast"));
+        Assert.Equal("请输入文字", World.Toast());
 
         input.text = "各位少侠好";
         field.Action(send);

@@ -17,12 +17,6 @@ public class CultivationTests
         return World.Find("UI Root").GetComponent<Xiulian>();
     }
 
-    static string Toast()
-    {
-        Transform last = World.Find("UI Root").transform.Cast<Transform>().LastOrDefault(t => t.name == "TelsavanToast");
-        return last == null ? null : last.GetComponent<UILabel>().text;
-    }
-
     /// <summary>A gain label "[colour]n[-]" as a number.</summary>
     static int Gained(string what)
     {
@@ -38,7 +32,7 @@ public class CultivationTests
             Xiulian x = Enter(w);
             Swordman s = Swordman.Instance;
             x.sendMsg();
-            Assert.Equal("只有在双修下才能使用。", Toast());
+            Assert.Equal("只有在双修下才能使用。", World.Toast());
             int coin = s.GetCoin(), cash = s.GetCash(), power = s.GetPower(), exp = int.Parse(s.Exp);
 
             x.startSingle();
@@ -46,7 +40,7 @@ public class CultivationTests
             Assert.NotNull(World.Find("UI Root/An/single"));
             Assert.Null(World.Find("UI Root/Main/player"));
             x.startSingle();
-            Assert.Equal("已在单修！", Toast());
+            Assert.Equal("已在单修！", World.Toast());
             w.RunUntil(() => World.Text("UI Root/update/Time/Label") == "00:00:07", 10);
             Assert.NotNull(World.Find("UI Root/An/result"));
             int[] all = { Gained("power"), Gained("coin"), Gained("cash"), Gained("exp") };
@@ -77,7 +71,7 @@ public class CultivationTests
             x.startDouble();
             Assert.NotNull(World.Find("UI Root/update/load"));
             x.startDouble();
-            Assert.Equal("匹配中，请稍后……", Toast());
+            Assert.Equal("匹配中，请稍后……", World.Toast());
 
             // the stand-in pairs after three u014 tries, five seconds apart
             w.RunUntil(() => Xiulian.mode == 2, 20);

@@ -70,7 +70,7 @@ public class InventoryTests
 
             house.ChangePet(Child(house, "Pet/PetSelector/PetList/Pet2"));
             Assert.Equal(3, pets.p);
-            Assert.Equal(TextResource.Instance.Text("pet.notopen.1"), Label(house, "TelsavanToast"));
+            Assert.Equal(TextResource.Instance.Text("pet.notopen.1"), World.Toast());
 
             // 5 potions a step at class 1: two steps from 10 potions, then the tip
             GameObject potion = Child(house, "Pet/Action/potion");
@@ -202,7 +202,7 @@ public class InventoryTests
             Assert.Equal(new[] { 10022 }, Swordman.Instance.Gears.ConvertAll(g => g.GearID).ToArray());
             Assert.Equal((2000 + value).ToString(), Swordman.Instance.Coin);
             Assert.Equal("1/50", Label(repo, "Repo/ActionBar/Size/Cout"));
-            Assert.Equal("出售成功，获得" + value + "铜币。", Label(repo, "TelsavanToast"));
+            Assert.Equal("出售成功，获得" + value + "铜币。", World.Toast());
             Assert.False(Child(repo, "BatchSell/BattleConfig").activeSelf);
 
             // 50 cash for 5 places, asked first; from 200 cash four times

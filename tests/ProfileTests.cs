@@ -29,13 +29,6 @@ public class ProfileTests
         return World.Find(path).GetComponent<T>();
     }
 
-    /// <summary>The newest toast under a panel.</summary>
-    static string Toast(string parent)
-    {
-        Transform last = World.Find(parent).transform.Cast<Transform>().LastOrDefault(t => t.name == "TelsavanToast");
-        return last == null ? null : last.GetComponent<UILabel>().text;
-    }
-
     /// <summary>Sends a request in a message box and runs the loop until its reply is handled.</summary>
     static void Ask(World w, MessageStructure m)
     {
@@ -65,13 +58,13 @@ public class ProfileTests
 
             // closed (VIP1): says why, nothing given, nothing sent
             list.clickRoad(World.Find(Grid + "1"));
-            Assert.Equal("条件不足！", Toast(Road));
+            Assert.Equal("条件不足！", World.Toast());
             Assert.Equal(0, s.Roads[1]);
             Assert.Equal(cash, s.GetCash());
 
             // open: its items given, the finished road's row gone
             list.clickRoad(World.Find(Grid + "0"));
-            Assert.Equal("获取奖励成功！", Toast(Road));
+            Assert.Equal("获取奖励成功！", World.Toast());
             Assert.Equal(coin + 1000, s.GetCoin());
             Assert.Equal(cash + 50, s.GetCash());
             Assert.Null(World.Find(Grid + "0"));
@@ -126,7 +119,7 @@ public class ProfileTests
             // a new character's bowl is locked
             TreasureSelect bowl = Open<TreasureSelect>(w, "Prefab/TreasureSelect", Bowl);
             bowl.ChangeTreasure(World.Find(Slot + "1"));
-            Assert.Equal("聚宝盆未开启", Toast(Bowl));
+            Assert.Equal("聚宝盆未开启", World.Toast());
             bowl.Close();
             w.RunUntil(() => World.Find(Bowl) == null, 5);
 
@@ -137,7 +130,7 @@ public class ProfileTests
             Assert.Equal("祭出", World.Text(Bowl + "/Treasure/TreasureSelector/TreasureList/up/Label"));
             Assert.Null(World.Find(Bowl + "/Treasure/Action"));
             bowl.shangZhen();
-            Assert.Equal("祭出成功！", Toast(Bowl));
+            Assert.Equal("祭出成功！", World.Toast());
             Assert.Equal(1, TreasureValue("treasureId"));
             Assert.Equal("收回", World.Text(Bowl + "/Treasure/TreasureSelector/TreasureList/up/Label"));
             Assert.Equal("5/10", World.Text(Bowl + "/Treasure/Action/medicine/icon/Label"));
@@ -163,7 +156,7 @@ public class ProfileTests
             w.RunUntil(() => World.Text(Bowl + "/Treasure/Time/TimeLeft") == "59:57", 5);
             GameObject once = World.Find(Bowl).transform.Find("getPower/1").gameObject, twice = World.Find(Bowl).transform.Find("getPower/2").gameObject;
             bowl.toGetPower(once);
-            Assert.Equal("没有真气，无法领取！", Toast(Bowl));
+            Assert.Equal("没有真气，无法领取！", World.Toast());
             int fix = Global.TIME_FIX;
             try
             {
@@ -175,7 +168,7 @@ public class ProfileTests
                 power = s.GetPower();
                 int cash = s.GetCash();
                 bowl.toGetPower(twice);
-                Assert.Equal("领取成功！", Toast(Bowl));
+                Assert.Equal("领取成功！", World.Toast());
                 Assert.Equal(power + 80, s.GetPower());
                 Assert.Equal(cash - 50, s.GetCash());
                 Assert.InRange(Global.getServerTimestamp() - TreasureValue("useTime"), 0, 1);
@@ -241,8 +234,8 @@ public class ProfileTests
             Rename(w, info, "青城剑客");
             Assert.Equal("改名需要花费50宝玉，确定修改？", World.Text(Info + "/SwordmanTips/Text"));
             World.Tap(Info + "/SwordmanTips/Confirm");
-            w.RunUntil(() => Toast(Info) != null, 10);
-            Assert.Equal(TextResource.Instance.Text("name.unvailed"), Toast(Info));
+            w.RunUntil(() => World.Toast() != null, 10);
+            Assert.Equal(TextResource.Instance.Text("name.unvailed"), World.Toast());
             Assert.Equal(name, s.ScreemName);
             int cash = s.GetCash();
 
@@ -250,7 +243,7 @@ public class ProfileTests
             Rename(w, info, "林清风");
             World.Tap(Info + "/SwordmanTips/Confirm");
             w.RunUntil(() => s.ScreemName == "林清风", 10);
-            Assert.Equal(TextResource.Instance.Text("name.changed"), Toast(Info));
+            Assert.Equal(TextResource.Instance.Text("name.changed"), World.Toast());
             Assert.Equal(cash - 50, s.GetCash());
 
             // below 50 cash the dialog offers the payment screen instead
@@ -275,7 +268,7 @@ public class ProfileTests
             {
                 code.text = empty;
                 Press(info, "cdKey/enter");
-                Assert.Equal("请输入正确的密钥。", Toast(Info));
+                Assert.Equal("请输入正确的密钥。", World.Toast());
                 Assert.Null(World.Find(Info + "/SocketMessageBox"));
             }
             code.text = " XINSHOU ";

@@ -81,7 +81,7 @@ public class ShopTests
             Assert.Equal("200", Swordman.Instance.Cash);
             Confirm(w, ShopPath + "/UITips");
             Assert.Equal("150", Swordman.Instance.Cash);
-            Assert.Equal("刷新成功", World.Text(ShopPath + "/TelsavanToast"));
+            Assert.Equal("刷新成功", World.Toast());
             Assert.Equal(6, Slots().Count);
 
             // too little cash: only the tip
@@ -115,7 +115,7 @@ public class ShopTests
             Assert.Equal("精良宝箱", World.Text(ShopPath + "/confirm/Container/name"));
             Assert.Equal("已有:未知", World.Text(ShopPath + "/confirm/Container/have"));
             World.Tap(ShopPath + "/confirm/ok");
-            Assert.Equal("购买成功", World.Text(ShopPath + "/TelsavanToast"));
+            Assert.Equal("购买成功", World.Toast());
             Assert.Equal((200 - price).ToString(), Swordman.Instance.Cash);
             Assert.Equal(GearDao.GetGearTemplateByID(rid).name, World.Text(ShopPath + "/confirm/Container/name"));
             Assert.Equal("已购买", World.Text(ShopPath + "/confirm/ok/Label"));

@@ -128,6 +128,15 @@ public sealed class World : IDisposable
         return go == null ? null : go.GetComponent<UILabel>().text;
     }
 
+    /// <summary>The newest toast's text (toasts sit on the UI root).</summary>
+    public static string Toast()
+    {
+        string text = null;
+        foreach (Transform t in GameObject.Find("UI Root").transform)
+            if (t.name == "TelsavanToast") text = t.GetComponent<UILabel>().text;
+        return text;
+    }
+
     public static void Tap(string path)
     {
         GameObject.Find(path).GetComponent<UIButton>().OnClick();
