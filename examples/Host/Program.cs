@@ -175,7 +175,7 @@ public static class Program
             for (int n = segments.Length - 1; n > 0 && type == null; n--)
             {
                 string name = string.Join(".", segments, 0, n);
-                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null);
+                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false)).FirstOrDefault(t => t != null);
                 i = n;
             }
             if (type == null) throw new Exception("no type in " + words[1]);

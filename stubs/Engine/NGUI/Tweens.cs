@@ -25,8 +25,6 @@ public abstract class UITweener : MonoBehaviour
         onFinished.Add(new EventDelegate(del));
     }
 
-    public void AddOnFinished(EventDelegate.Callback del) { onFinished.Add(new EventDelegate(del)); }
-
     void Update()
     {
         if (_direction == 0) return;

@@ -71,8 +71,6 @@ public class UITextList : MonoBehaviour
         lines.Add(text);
         while (lines.Count > Mathf.Clamp(paragraphHistory, 0, int.MaxValue)) lines.RemoveAt(0);
     }
-
-    public void Clear() { lines.Clear(); }
 }
 
 // Lays its active children out in a column, in their order.

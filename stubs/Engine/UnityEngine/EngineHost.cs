@@ -236,7 +236,7 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.owner == owner && i.method == method);
         }
 
         internal static bool IsInvoking(MonoBehaviour owner, string method)
@@ -257,7 +257,7 @@ namespace UnityEngine
         internal static void StopCoroutines(MonoBehaviour owner, string name)
         {
             foreach (Coroutine c in coroutines)
-                if (c.owner == owner && (name == null || c.methodName == name)) c.done = true;
+                if (c.owner == owner && c.methodName == name) c.done = true;
         }
 
         private static bool Ready(Coroutine c)

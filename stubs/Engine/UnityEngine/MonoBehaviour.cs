@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
         public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -42,7 +41,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-        public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -67,16 +66,12 @@ namespace UnityEngine
         {
             return min + (float)(rng.Next(0, 1000001) / 1000000.0) * (max - min);
         }
-
-        public static float value { get { return Range(0f, 1f); } }
     }
 
     public static class Time
     {
         public static float time { get { return (float)EngineHost.Now; } }
-        public static float realtimeSinceStartup { get { return (float)EngineHost.Now; } }
         public static float deltaTime { get { return (float)EngineHost.deltaTime; } }
-        public static int frameCount { get { return EngineHost.frameCount; } }
     }
 
     public sealed class WaitForSeconds
@@ -85,9 +80,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
+    public enum RuntimePlatform { IPhonePlayer, Android }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum KeyCode { None, Escape, Return, Space }
+    public enum KeyCode { None, Escape }
 }
 
 // The engine's UI namespace: Stage.cs imports it and uses nothing of it. A namespace of a referenced

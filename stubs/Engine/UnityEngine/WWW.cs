@@ -62,7 +62,6 @@ namespace UnityEngine
         public float progress { get { return _progress; } }
         public string error { get { return _done ? _error : null; } }
         public byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 
         public void Dispose() { }
     }
