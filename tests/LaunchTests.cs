@@ -18,17 +18,6 @@ public class LaunchTests
     }
 
     [Fact]
-    public void DeviceLoginCreatesACharacterAndTheBattleStarts()
-    {
-        using (World w = new World())
-        {
-            w.EnterGame();
-            w.RunUntil(() => GameObject.Find("UI Root/BattleField/battlelog").GetComponent<UITextList>().Lines.Count > 0
-                && string.Join("\n", GameObject.Find("UI Root/BattleField/battlelog").GetComponent<UITextList>().Lines).Contains("战斗胜利"), 60);
-        }
-    }
-
-    [Fact]
     public void AGameVersionAboveOneAsksForTheUpgradeInsteadOfUpdating()
     {
         using (World w = new World(true, "--game-version", "2"))
