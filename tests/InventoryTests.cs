@@ -10,15 +10,6 @@ using Xunit;
 /// </summary>
 public class InventoryTests
 {
-    /// <summary>In the game with the battle stopped, so the bag and money change only through the panels.</summary>
-    static World Game()
-    {
-        World w = new World();
-        w.EnterGame();
-        World.Find("UI Root/BattleField").SetActive(false);
-        return w;
-    }
-
     /// <summary>Fights won with these drops, reported as BattleField reports them (w003); the
     /// server gives each drop its guid.</summary>
     static List<Gear> Loot(World w, params int[] ids)
@@ -53,7 +44,7 @@ public class InventoryTests
     [Fact]
     public void PetHouseChangesToAnOpenPetOnlyAndGrowsItWhilePotionsLast()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             Pets pets = Swordman.Instance.Pets;
             pets.petList = new[] { 1, 0, 0, 1 };
@@ -89,7 +80,7 @@ public class InventoryTests
     [Fact]
     public void PetGearSelectorPutsTheChosenRingOnThePetAndTheOldOneBackInTheBag()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             List<Gear> bag = Loot(w, 13090, 13091);
             Gear first = bag[0], second = bag[1];
@@ -132,7 +123,7 @@ public class InventoryTests
     [Fact]
     public void BoxesListGemsOrPotionsAndTheTappedIdCombinesSetsAndDrinks()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             GameObject root = World.Find("UI Root");
             JewelleryBox gems = JewelleryBox.CallJewelleryBox(root);
@@ -185,7 +176,7 @@ public class InventoryTests
     [Fact]
     public void GearRepoSellsTheMarkedClassesAndBuysSpaceUntilCashRunsShortThenOffersPayment()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             List<Gear> bag = Loot(w, 10020, 10021, 10022); // classes Bai, Lv, Lan
             int value = bag[0].Value() + bag[1].Value();

@@ -13,15 +13,6 @@ public class ProfileTests
     const string Bowl = "UI Root/TreasureSelect", Slot = Bowl + "/Treasure/TreasureSelector/TreasureList/Treasure";
     const string Info = "UI Root/PlayerInfo(Clone)";
 
-    /// <summary>In the game with the battle stopped, so values change only through the panels.</summary>
-    static World Game()
-    {
-        World w = new World();
-        w.EnterGame();
-        World.Find("UI Root/BattleField").SetActive(false);
-        return w;
-    }
-
     static T Open<T>(World w, string prefab, string path) where T : Component
     {
         UILoader.load(prefab, World.Find("UI Root"));
@@ -40,7 +31,7 @@ public class ProfileTests
     [Fact]
     public void RoadListShowsEachRoadsNextStageGivesAnOpenOnesRewardsAndRefusesAClosedOne()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             RoadList list = Open<RoadList>(w, "Prefab/RoadList", Road);
             w.RunUntil(() => World.Find(Grid + "0") != null, 10);
@@ -114,7 +105,7 @@ public class ProfileTests
     [Fact]
     public void TreasureBowlEquipsATreasureTrainsItWithPillsOrPowerAndTheRingGathersPowerByTheHour()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             // a new character's bowl is locked
             TreasureSelect bowl = Open<TreasureSelect>(w, "Prefab/TreasureSelect", Bowl);
@@ -215,7 +206,7 @@ public class ProfileTests
     [Fact]
     public void ProfileBrowsesVipPagesWithinZeroToFiveAndRenamesForFiftyCashRefusingATakenName()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             PlayerInfo info = OpenProfile(w);
             Swordman s = Swordman.Instance;
@@ -259,7 +250,7 @@ public class ProfileTests
     [Fact]
     public void ProfileRedeemsAGiftCodeOnceRefusesAnEmptyOneLocallyAndKeepsTheSoundTogglesInPlayerPrefs()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             PlayerInfo info = OpenProfile(w);
             UILabel code = World.Find(Info).transform.Find("cdKey/Value").GetComponent<UILabel>();

@@ -10,15 +10,6 @@ public class ShopTests
 {
     const string ShopPath = "UI Root/Shop";
 
-    /// <summary>In the game with the battle stopped, so money changes only through the panel.</summary>
-    static World Game()
-    {
-        World w = new World();
-        w.EnterGame();
-        World.Find("UI Root/BattleField").SetActive(false);
-        return w;
-    }
-
     static Shop Open(World w, int store)
     {
         Shop.MakeShop(World.Find("UI Root"), store);
@@ -53,7 +44,7 @@ public class ShopTests
     [Fact]
     public void ContestShopShowsItsGoodsRefusesAPurchaseWithoutPointsAndRefreshesForFiftyCash()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             Shop shop = Open(w, 1);
             Dictionary<int, string> slots = Slots();
@@ -96,7 +87,7 @@ public class ShopTests
     [Fact]
     public void TreasureShopSellsAGearThatArrivesFromTheServerAndRestocksFreeOnTheNextDay()
     {
-        using (World w = Game())
+        using (World w = World.AtPanels())
         {
             // level 3: the treasure shop's level-5 goods, among them the chest (lid 230) that
             // gives one gear of its list

@@ -161,6 +161,16 @@ public sealed class World : IDisposable
         Tick();
     }
 
+    /// <summary>A new character in GameMaster with the battle stopped, so values change only
+    /// through the panels.</summary>
+    public static World AtPanels()
+    {
+        World w = new World();
+        w.EnterGame();
+        GameObject.Find("UI Root/BattleField").SetActive(false);
+        return w;
+    }
+
     public void Dispose()
     {
         EngineHost.Reset();
