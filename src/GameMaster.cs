@@ -55,6 +55,7 @@ public class GameMaster : MonoBehaviour
 	void Start()
 	{
 		UpdateDashBoard();
+		ClaimOfflineReward();
 		InvokeRepeating("RequestFlashNews", 1, 60);
 		InvokeRepeating("ShowFlashNews", 2, 6);
 	}
@@ -156,6 +157,18 @@ public class GameMaster : MonoBehaviour
 		{
 			case "Shop":
 				Shop.MakeShop(gameObject, 1);
+				break;
+			case "TreasureShop":
+				Shop.MakeShop(gameObject, 2);
+				break;
+			case "RoadList":
+				UILoader.load("Prefab/RoadList", gameObject);
+				break;
+			case "TreasureSelect":
+				UILoader.load("Prefab/TreasureSelect", gameObject);
+				break;
+			case "Xiulian":
+				ScenceLoading.Loading(gameObject, "Xiulian");
 				break;
 			case "PetHouse":
 				PetHouse.CallPetHosue(gameObject);

@@ -4,10 +4,11 @@ using System.IO;
 
 public class OnlineUpdate : MonoBehaviour {
 	private WWW w;
+	private string remote_xml;
 
 	void Start () 
 	{
-		string remote_xml = "http://javadl.sun.com/webapps/download/AutoDL?BundleId=90217";
+		remote_xml = ConfigDao.getStringValue("online_update_address");
 
 		// The coroutine assigns w before its first yield, so w is set before the first poll one
 		// second later.
@@ -30,7 +31,7 @@ public class OnlineUpdate : MonoBehaviour {
 		else 
 		{
 			// Clearing w and cancelling the repeat stop later polls from reading a null download.
-			File.WriteAllBytes(string.Empty,w.bytes);
+			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, remote_xml.Substring(remote_xml.LastIndexOf('/') + 1)),w.bytes);
 			w = null;
 			Debug.Log("is done.");
 			CancelInvoke("CheckProcess");

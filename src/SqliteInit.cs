@@ -29,6 +29,8 @@ public class SqliteInit
         { "default_port", "4103" },
         { "update_server_address", "http://127.0.0.1:8080/update" },
         { "update_mojo", "data" },
+        // The file that OnlineUpdate downloads into persistentDataPath.
+        { "online_update_address", "http://127.0.0.1:8080/update/data/products.json" },
         { "chatAppKey", "YOUR_CHAT_APP_KEY" },
         { "chatMode", "true" },
         // Cultivation (Xiulian), each [power, coin, cash, exp]: wBase are the draw weights (power

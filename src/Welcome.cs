@@ -66,6 +66,7 @@ public class Welcome : MonoBehaviour
 		retCount = 1;
 		TelsavanSocket s = TelsavanSocket.MakeSocketMessageBox(gameObject);
 		s.AddMessage(SwordmanCommand.GetPlayerInfo());
+		s.AddMessage(SwordmanCommand.OfflineBattle(0));
 		s.AddMessage(SwordmanCommand.GetResouceInfo());
 		s.AddMessage(SwordmanCommand.GetGearsInfo());
 		s.AddMessage(SwordmanCommand.GetEquipmentInfo());

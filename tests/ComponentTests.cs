@@ -35,7 +35,7 @@ public class ComponentTests
             UILoader.load("Prefab/StageBreak", root).GetComponent<StageBreak>().Close();
             SkillNameFx.Show(root, "剑气纵横");
             Assert.Equal("剑气纵横", World.Text("UI Root/SkillName(Clone)/Label"));
-            World.Find("UI Root/SkillName(Clone)").GetComponent<SkillNameFx>().Close();
+            World.Find("UI Root/SkillName(Clone)").SendMessage("Close");     // the prefab's own SkillNameFx
             w.Tick();
             Assert.Null(World.Find("UI Root/StageBreak(Clone)"));
             Assert.Null(World.Find("UI Root/SkillName(Clone)"));
@@ -43,22 +43,28 @@ public class ComponentTests
     }
 
     [Fact]
-    public void OnlineUpdateStartsItsDownloadAndLogsItsError()
+    public void OnlineUpdateSavesTheConfiguredDownloadAndStopsPolling()
     {
         TextWriter stderr = Console.Error;
         StringWriter log = new StringWriter();
-        using (World w = new World(false))
+        using (World w = new World())
         {
             try
             {
+                w.Launch();
                 Console.SetError(TextWriter.Synchronized(log));
-                new GameObject("Updater").AddComponent<OnlineUpdate>();
-                w.RunUntil(() => log.ToString().Contains("Download Error: "), 10);
+                Application.LoadLevel("OnlineUpdate");
+                w.RunUntil(() => log.ToString().Contains("repeat task has been cancelled."), 10);
+                w.Run(1.2);
             }
             finally
             {
                 Console.SetError(stderr);
             }
+            Assert.DoesNotContain("Download Error", log.ToString());
+            Assert.Equal(File.ReadAllBytes(Path.Combine(World.Root, "data/update/data/products.json")),
+                File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "products.json")));
+            Assert.Single(log.ToString().Split('\n'), l => l.Contains("is done."));
         }
     }
 }

@@ -1,17 +1,21 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The cultivation scene as the main scene loads it (ScenceLoading.Loading(obj, "Xiulian")), driven
-/// through its buttons against the server stand-in, whose own partner answers a double cultivation.
+/// The cultivation scene as the main scene's menu loads it, driven through its buttons against the
+/// server stand-in; a double cultivation pairs with a second player, another host process.
 /// </summary>
 public class CultivationTests
 {
     static Xiulian Enter(World w)
     {
         w.EnterGame();
-        ScenceLoading.Loading(World.Find("UI Root"), "Xiulian");
+        World.Menu("Xiulian");
         w.RunUntil(() => Application.loadedLevelName == "Xiulian", 5);
         w.Tick();
         return World.Find("UI Root").GetComponent<Xiulian>();
@@ -63,31 +67,49 @@ public class CultivationTests
     }
 
     [Fact]
-    public void DoubleCultivationMatchesAPartnerTradesMessagesAndSwitchesBackToSingle()
+    public void DoubleCultivationPairsTwoPlayersMatchingAtOnceRelaysTheirMessagesAndSwitchesBackToSingle()
     {
         using (World w = new World())
+        using (SecondPlayer other = new SecondPlayer(w))
         {
             Xiulian x = Enter(w);
+            other.Until(w, "call Application.loadedLevelName", "Welcome");
+            other.Send("tap \"UI Root\" GameWelcome.TryLogin1");
+            other.Until(w, "call Application.loadedLevelName", "RegisterNewPlayer");
+            other.Send("tap \"UI Root/Input_Name/NewName\" UILabel.text Daoyou");
+            other.Send("tap \"UI Root\" RegisterNewPlayer.StartToGame");
+            other.Until(w, "call Application.loadedLevelName", "GameMaster");
+            other.Send("tap \"UI Root\" GameMaster.Action \"UI Root/Menu/Xiulian\"");
+            other.Until(w, "call Application.loadedLevelName", "Xiulian");
+
+            // alone, the player stays matching (u014 every five seconds)
             x.startDouble();
             Assert.NotNull(World.Find("UI Root/update/load"));
             x.startDouble();
             Assert.Equal("匹配中，请稍后……", World.Toast());
+            w.Run(16);
+            Assert.Equal(4, Xiulian.mode);
 
-            // the stand-in pairs after three u014 tries, five seconds apart
-            w.RunUntil(() => Xiulian.mode == 2, 20);
+            // the second player starts matching too: both are paired with each other
+            other.Send("tap \"UI Root\" Xiulian.startDouble");
+            w.RunUntil(() => Xiulian.mode == 2, 15);
             Assert.Null(World.Find("UI Root/update/load"));
-            Assert.Equal("云游道人", World.Text("UI Root/Main/names/name_matched"));
-            Assert.NotNull(World.Find("UI Root/An/double/matched/Task_02(Clone)"));
-            w.RunUntil(() => World.Text("UI Root/update/Time/Label") == "00:00:02", 4);
+            Assert.Equal("Daoyou", World.Text("UI Root/Main/names/name_matched"));
+            Assert.NotNull(World.Find("UI Root/An/double/matched/Task_01(Clone)"));     // the partner's school
+            string me = Swordman.Instance.ScreemName;
+            other.Until(w, "tree \"UI Root/Main/names/name_matched\"", "\"" + me + "\"");
 
-            // a message shows at once; the partner's answer comes with the next update (u017, u016)
+            // a message shows at once and reaches the partner with its next update (u017, u016)
             World.Find("UI Root/Main/inputBg/input").GetComponent<UILabel>().text = "道友请了";
             x.sendMsg();
             UITextList log = World.Find("UI Root/Main/msgLog").GetComponent<UITextList>();
             Assert.StartsWith("[9900CC]我[-][000000]:道友请了[-]", log.Lines.Single());
             Assert.Equal("", World.Text("UI Root/Main/inputBg/input"));
-            w.RunUntil(() => log.Lines.Count == 2, 35);
-            Assert.StartsWith("[0000FF]云游道人[-][000000]:道友所言极是", log.Lines[1]);
+            other.Send("tap \"UI Root/Main/inputBg/input\" UILabel.text hello");
+            other.Send("tap \"UI Root\" Xiulian.sendMsg");
+            w.RunUntil(() => log.Lines.Count == 2, 40);
+            Assert.StartsWith("[0000FF]Daoyou[-][000000]:hello[-]", log.Lines[1]);
+            other.Until(w, "tree \"UI Root/Main/msgLog\"", "[0000FF]" + me + "[-][000000]:道友请了[-]", 40);
 
             // single asks first, then ends the pairing (u015)
             x.startSingle();
@@ -95,8 +117,66 @@ public class CultivationTests
             World.Tap("UI Root/UITips/Confirm");
             Assert.Equal(1, Xiulian.mode);
             Assert.Null(World.Find("UI Root/Main/names"));
-            Assert.Null(World.Find("UI Root/An/double/matched/Task_02(Clone)"));
+            Assert.Null(World.Find("UI Root/An/double/matched/Task_01(Clone)"));
             Assert.NotNull(World.Find("UI Root/An/single"));
+        }
+    }
+
+    /// <summary>
+    /// A second player: the host program as another process with its own device folder, against
+    /// the same server, fed its commands on stdin.
+    /// </summary>
+    sealed class SecondPlayer : IDisposable
+    {
+        readonly Process host;
+        readonly StringBuilder output = new StringBuilder();
+
+        public SecondPlayer(World w)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe");
+            host = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" \"" + Path.Combine(w.Dir, "device2") + "\" \"" + Path.Combine(w.Dir, "streaming") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8
+            });
+            host.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            host.ErrorDataReceived += (s, e) => { };
+            host.BeginOutputReadLine();
+            host.BeginErrorReadLine();
+        }
+
+        public void Send(string command)
+        {
+            host.StandardInput.WriteLine(command);
+            host.StandardInput.Flush();
+        }
+
+        /// <summary>Sends the command once a second, running the first player's loop meanwhile,
+        /// until the host's answers to it hold the text.</summary>
+        public void Until(World w, string command, string text, double seconds = 60)
+        {
+            int from;
+            lock (output) from = output.Length;
+            DateTime next = DateTime.MinValue;
+            w.RunUntil(() =>
+            {
+                lock (output) if (output.ToString(from, output.Length - from).Contains(text)) return true;
+                if (DateTime.Now >= next)
+                {
+                    Send(command);
+                    next = DateTime.Now.AddSeconds(1);
+                }
+                return false;
+            }, seconds);
+        }
+
+        public void Dispose()
+        {
+            host.StandardInput.Close();
+            if (!host.WaitForExit(10000)) host.Kill();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -19,9 +20,9 @@ public class LoginTests
     }
 
     [Fact]
-    public void ANewDeviceCreatesItsCharacterAndTheNextLaunchGoesStraightIntoTheGame()
+    public void ANewDeviceCreatesItsCharacterAndTheNextLaunchGoesStraightIntoTheGameAndClaimsTheTimeAway()
     {
-        using (World w = new World())
+        using (World w = new World(true, "--offline-battle-secs", "1"))
         {
             Welcome(w);
             w.RunUntil(() => Application.loadedLevelName == "RegisterNewPlayer");
@@ -39,8 +40,10 @@ public class LoginTests
             w.RunUntil(() => Application.loadedLevelName == "GameMaster");
             string uid = Swordman.Instance.Uid;
 
-            // Second launch on the same device: the stand-in's name and school, no new character.
+            // Second launch on the same device, after time away: the stand-in's name and school, no
+            // new character, and the reward of the offline battles (w044) shown and claimed (w004).
             w.Launch();
+            System.Threading.Thread.Sleep(3000);
             Assert.NotEqual(name, Swordman.Instance.ScreemName);
             Root.GetComponent<GameWelcome>().TryLogin1();
             w.RunUntil(() => Application.loadedLevelName != "Welcome");
@@ -48,6 +51,12 @@ public class LoginTests
             Assert.Equal(name, Swordman.Instance.ScreemName);
             Assert.Equal("2", Swordman.Instance.School);
             Assert.Equal(uid, Swordman.Instance.Uid);
+            int exp = int.Parse(Swordman.Instance.Exp);
+            w.RunUntil(() => World.Find("UI Root/UITips") != null, 5);
+            Assert.Equal("离线战斗", World.Text("UI Root/UITips/Title"));
+            Match got = Regex.Match(World.Text("UI Root/UITips/Content"), "战斗(\\d+)次\n获得历练: (\\d+)");
+            Assert.True(int.Parse(got.Groups[1].Value) >= 3);
+            w.RunUntil(() => Swordman.Instance.Exp == (exp + int.Parse(got.Groups[2].Value)).ToString(), 5);
         }
     }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The panels the main scene opens on the player's progress, as the host opens them: the roads
+/// The panels the main scene's menu opens on the player's progress: the roads
 /// (RoadList), the treasure bowl (TreasureSelect) and the profile (PlayerInfo), driven through their
 /// button methods against the server stand-in.
 /// </summary>
@@ -13,9 +13,9 @@ public class ProfileTests
     const string Bowl = "UI Root/TreasureSelect", Slot = Bowl + "/Treasure/TreasureSelector/TreasureList/Treasure";
     const string Info = "UI Root/PlayerInfo(Clone)";
 
-    static T Open<T>(World w, string prefab, string path) where T : Component
+    static T Open<T>(World w, string button, string path) where T : Component
     {
-        UILoader.load(prefab, World.Find("UI Root"));
+        World.Menu(button);
         w.Tick();
         return World.Find(path).GetComponent<T>();
     }
@@ -33,7 +33,7 @@ public class ProfileTests
     {
         using (World w = World.AtPanels())
         {
-            RoadList list = Open<RoadList>(w, "Prefab/RoadList", Road);
+            RoadList list = Open<RoadList>(w, "RoadList", Road);
             w.RunUntil(() => World.Find(Grid + "0") != null, 10);
             Assert.Equal(new[] { "7", "8", "0", "1", "2", "3", "4", "5", "6" },
                 World.Find(Grid.TrimEnd('/')).transform.Cast<Transform>().Select(t => t.name));
@@ -108,7 +108,7 @@ public class ProfileTests
         using (World w = World.AtPanels())
         {
             // a new character's bowl is locked
-            TreasureSelect bowl = Open<TreasureSelect>(w, "Prefab/TreasureSelect", Bowl);
+            TreasureSelect bowl = Open<TreasureSelect>(w, "TreasureSelect", Bowl);
             bowl.ChangeTreasure(World.Find(Slot + "1"));
             Assert.Equal("聚宝盆未开启", World.Toast());
             bowl.Close();
@@ -116,7 +116,7 @@ public class ProfileTests
 
             LevelTwentyWithTheRing(w);
             Swordman s = Swordman.Instance;
-            bowl = Open<TreasureSelect>(w, "Prefab/TreasureSelect", Bowl);
+            bowl = Open<TreasureSelect>(w, "TreasureSelect", Bowl);
             bowl.ChangeTreasure(World.Find(Slot + "1"));
             Assert.Equal("祭出", World.Text(Bowl + "/Treasure/TreasureSelector/TreasureList/up/Label"));
             Assert.Null(World.Find(Bowl + "/Treasure/Action"));
@@ -187,7 +187,7 @@ public class ProfileTests
 
     static PlayerInfo OpenProfile(World w)
     {
-        PlayerInfo.CallPlayerInfo(World.Find("UI Root"));
+        World.Menu("PlayerInfo");
         w.RunUntil(() => World.Text(Info + "/info/BaseInfo/Name/Edit") == Swordman.Instance.ScreemName, 5);
         return World.Find(Info).GetComponent<PlayerInfo>();
     }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The shop as GameMaster opens it (Shop.MakeShop), driven through its buttons.
+/// The shop as GameMaster's menu opens it (Shop for the contest shop, TreasureShop), driven through its buttons.
 /// </summary>
 public class ShopTests
 {
@@ -12,7 +12,7 @@ public class ShopTests
 
     static Shop Open(World w, int store)
     {
-        Shop.MakeShop(World.Find("UI Root"), store);
+        World.Menu(store == 1 ? "Shop" : "TreasureShop");
         w.Tick();
         return World.Find(ShopPath).GetComponent<Shop>();
     }

@@ -38,6 +38,7 @@ public sealed class World : IDisposable
             c.Open();
             SetConfig(c, "default_port", Port.ToString());
             SetConfig(c, "update_server_address", "http://127.0.0.1:" + HttpPort + "/update");
+            SetConfig(c, "online_update_address", "http://127.0.0.1:" + HttpPort + "/update/data/products.json");
         }
         EngineHost.Configure(Path.Combine(Dir, "device"), streaming);
         Program.RegisterScenes();
@@ -140,6 +141,13 @@ public sealed class World : IDisposable
     public static void Tap(string path)
     {
         GameObject.Find(path).GetComponent<UIButton>().OnClick();
+    }
+
+    /// <summary>A tap on the main scene's menu button of that name (GameMaster.Action).</summary>
+    public static void Menu(string button)
+    {
+        Transform root = GameObject.Find("UI Root").transform;
+        root.GetComponent<GameMaster>().Action(root.Find("Menu/" + button).gameObject);
     }
 
     /// <summary>Launch: first-run copy, s001, hot update, up to the Welcome scene.</summary>

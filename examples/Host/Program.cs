@@ -86,6 +86,11 @@ public static class Program
             root.transform.Find("DashBoard").gameObject.AddComponent<DashBoard>();
         });
         EngineHost.RegisterScene("Xiulian", root => root.AddComponent<Xiulian>());
+        EngineHost.RegisterScene("OnlineUpdate", root =>
+        {
+            root.AddComponent<OnlineUpdate>();
+            root.transform.Find("ProcessBar").gameObject.AddComponent<UISlider>();
+        });
     }
 
     static string FindUp(string relative)

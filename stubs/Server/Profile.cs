@@ -34,6 +34,8 @@ namespace StandIn
         public int Uid;
         public bool Bot;
         public string Name = string.Empty;
+        /// <summary>Whether w002 has created the character (and given the starter kit).</summary>
+        public bool Created;
         public int School = 1, Map = 1, Step = 1, Root, MaxGear = 50, Day;
         public long Exp, Cash = 200, Coin = 2000, Power = 200, BossCoin = 1, PvpCoin = 5;
         public long Godpoint, Meridians, Transmigration, Paid, AlchemyExp;
@@ -58,8 +60,8 @@ namespace StandIn
         public JsonData PvpState;
         public string RewardId = string.Empty;
         public long LastSeen, OfflineSecs;
-        /// <summary>Cultivation partner: a uid, -1 for the stand-in's own partner, 0 for none.</summary>
-        public int Partner, Tries;
+        /// <summary>Cultivation partner: a uid, 0 for none.</summary>
+        public int Partner;
         public bool PartnerLeft;
         public List<string> PartnerMsgs = new List<string>();
 

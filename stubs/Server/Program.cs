@@ -15,6 +15,8 @@ namespace StandIn
         public static int GameVersion = 1;
         public static int ResourceVersion = 1;
         public static bool RefuseLogin;
+        /// <summary>Seconds of time away that make one offline battle.</summary>
+        public static int OfflineBattleSecs = 60;
 
         static readonly object LogLock = new object();
 
@@ -33,6 +35,7 @@ namespace StandIn
                         case "--game-version": GameVersion = int.Parse(args[++i]); break;
                         case "--resource-version": ResourceVersion = int.Parse(args[++i]); break;
                         case "--refuse-login": RefuseLogin = true; break;
+                        case "--offline-battle-secs": OfflineBattleSecs = int.Parse(args[++i]); break;
                         default: throw new ArgumentException(args[i]);
                     }
                 }
@@ -40,7 +43,8 @@ namespace StandIn
             catch (Exception)
             {
                 Console.Error.WriteLine("usage: Server.exe [--port 4103] [--http-port 8080] [--data <dir of update files>]\n"
-                    + "                  [--game-version 1] [--resource-version 1] [--refuse-login]");
+                    + "                  [--game-version 1] [--resource-version 1] [--refuse-login]\n"
+                    + "                  [--offline-battle-secs 60]");
                 return 2;
             }
             if (DataDir == null)

@@ -1,7 +1,7 @@
 // Stand-in for the channel SDK's Android activity (not the real SDK): the methods LJSDK calls on
 // UnityPlayer.currentActivity. Answers go back through UnityPlayer.UnitySendMessage to the
 // "ApplicationInit" GameObject, which carries LJSDK. Sign-in accepts any non-empty customparams as
-// the account; billing answers unpaid (onPayFail) unless a test sets UnityPlayer.PayAnswersPaid.
+// the account; billing always answers unpaid (onPayFail).
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -46,11 +46,6 @@ namespace com.unity3d.player
         // The callback URL is never dialled.
         public void pay(int total, string unitName, int count, string callbackInfo, string callbackUrl)
         {
-            if (UnityPlayer.PayAnswersPaid)
-            {
-                UnityPlayer.UnitySendMessage(Receiver, "onPaySuccess", callbackInfo ?? string.Empty);
-                return;
-            }
             Debug.Log("channel SDK stand-in: pay " + total + " for " + unitName + " answered unpaid");
             UnityPlayer.UnitySendMessage(Receiver, "onPayFail", "unpaid");
         }

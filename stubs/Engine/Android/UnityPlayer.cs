@@ -10,9 +10,6 @@ namespace com.unity3d.player
     {
         public static object currentActivity = new ChannelActivity();
 
-        // Tests only: when true, pay answers onPaySuccess; otherwise billing always answers unpaid.
-        internal static bool PayAnswersPaid;
-
         public static void UnitySendMessage(string obj, string method, string msg)
         {
             EngineHost.Post(() =>

@@ -29,17 +29,22 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        // Prefabs whose script is named otherwise than the prefab.
+        private static readonly Dictionary<string, string> scripts = new Dictionary<string, string> { { "SkillName", "SkillNameFx" } };
 
-        // A blank prefab named after the path's last part, carrying the game's script of that name.
+        // A blank prefab named after the path's last part, carrying the game's script of that name
+        // (or the one the scripts table gives).
         public static Object Load(string path)
         {
             GameObject prefab;
             if (prefabs.TryGetValue(path, out prefab)) return prefab;
             string name = path.Substring(path.LastIndexOf('/') + 1);
             prefab = new GameObject(name, true);
+            string scriptName;
+            if (!scripts.TryGetValue(name, out scriptName)) scriptName = name;
             Type script = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic)
-                .Select(a => a.GetType(name, false))
+                .Select(a => a.GetType(scriptName, false))
                 .FirstOrDefault(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t));
             if (script != null) prefab.AddComponent(script);
             prefabs[path] = prefab;
