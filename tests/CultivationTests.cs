@@ -150,8 +150,7 @@ public class CultivationTests
 
         public void Send(string command)
         {
-            host.StandardInput.WriteLine(command);
-            host.StandardInput.Flush();
+            host.StandardInput.WriteLine(command);     // the process's stdin writer flushes each write
         }
 
         /// <summary>Sends the command once a second, running the first player's loop meanwhile,
