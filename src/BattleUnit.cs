@@ -204,7 +204,7 @@ public class BattleUnit : MonoBehaviour
 
 	public void TakeAttack(Attack attack)
 	{
-		if (attack == null || State != UnitState.Normal)
+		if (State != UnitState.Normal)
 			return;
 		BattleUnit from;
 		Owners.TryGetValue(attack, out from);

@@ -135,7 +135,7 @@ public class GameMaster : MonoBehaviour
 			if (equipment)
 				bag++;
 			codes.Add(g.ToCode());
-			names.Add("[" + GameUtils.getInstance().gearColor[(int)g.GearClass] + "]" + g.GearName + "[-]");
+			names.Add(GameUtils.getInstance().ColouredName(g));
 		}
 		TelsavanSocket.SendMessageSilently(SwordmanCommand.ClaimOfflineReward(r.i, r.b, r.m, string.Join("#", codes.ToArray()), coin, power, exp));
 

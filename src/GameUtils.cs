@@ -100,6 +100,14 @@ public class GameUtils
     public string[] gearColor = { "7e7e7e", "1eb400", "0050ff", "c600ff", "ff8000" };
 
     /// <summary>
+    /// The gear's name in its class colour.
+    /// </summary>
+    public string ColouredName(Gear g)
+    {
+        return "[" + gearColor[(int)g.GearClass] + "]" + g.GearName + "[-]";
+    }
+
+    /// <summary>
     /// Level-up from L to L+1 needs 100 * L exp, so level L starts at 50 * L * (L - 1).
     /// </summary>
     public int GetLevel(string exp)

@@ -24,7 +24,7 @@ public class GearIcon : MonoBehaviour
         t.Find("icon").GetComponent<UI2DSprite>().depth = depth + 1;
         UILabel name = t.Find("name").GetComponent<UILabel>();
         name.depth = depth + 2;
-        name.text = "[" + GameUtils.getInstance().gearColor[(int)gear.GearClass] + "]" + gear.GearName + "[-]";
+        name.text = GameUtils.getInstance().ColouredName(gear);
         UILabel info = t.Find("info").GetComponent<UILabel>();
         info.depth = depth + 2;
         info.text = GetGearInfo(gear);

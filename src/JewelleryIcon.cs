@@ -20,7 +20,7 @@ public class JewelleryIcon : MonoBehaviour
         sprite.sprite2D = SpriteUtil.GetSprite("Item/" + gear.Icon);
         UILabel name = t.Find("Name").GetComponent<UILabel>();
         name.depth = depth + 2;
-        name.text = "[" + GameUtils.getInstance().gearColor[(int)gear.GearClass] + "]" + gear.GearName + "[-]";
+        name.text = GameUtils.getInstance().ColouredName(gear);
         UILabel num = t.Find("Count").GetComponent<UILabel>();
         num.depth = depth + 2;
         num.text = "x" + count;

@@ -11,30 +11,24 @@ public static class Messenger
 
     public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler)
     {
-        lock (eventTable)
-        {
-            Delegate d;
-            eventTable.TryGetValue(eventType, out d);
-            eventTable[eventType] = Delegate.Combine(d, handler);
-        }
+        Delegate d;
+        eventTable.TryGetValue(eventType, out d);
+        eventTable[eventType] = Delegate.Combine(d, handler);
     }
 
     public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler)
     {
-        lock (eventTable)
+        Delegate d;
+        if (eventTable.TryGetValue(eventType, out d))
         {
-            Delegate d;
-            if (eventTable.TryGetValue(eventType, out d))
+            d = Delegate.Remove(d, handler);
+            if (d == null)
             {
-                d = Delegate.Remove(d, handler);
-                if (d == null)
-                {
-                    eventTable.Remove(eventType);
-                }
-                else
-                {
-                    eventTable[eventType] = d;
-                }
+                eventTable.Remove(eventType);
+            }
+            else
+            {
+                eventTable[eventType] = d;
             }
         }
     }
@@ -42,10 +36,7 @@ public static class Messenger
     public static void Broadcast<T, U, V>(string eventType, T arg1, U arg2, V arg3)
     {
         Delegate d;
-        lock (eventTable)
-        {
-            eventTable.TryGetValue(eventType, out d);
-        }
+        eventTable.TryGetValue(eventType, out d);
         Callback<T, U, V> callback = d as Callback<T, U, V>;
         if (callback != null)
         {

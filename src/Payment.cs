@@ -36,7 +36,6 @@ public class Payment : MonoBehaviour
             item.Find("comment").GetComponent<UILabel>().text = tp.Comment;
             item.Find("price").GetComponent<UILabel>().text = "￥" + tp.Price;
             item.GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate { Buy(tp); }));
-            grid.AddChild(item);
         }
         grid.Reposition();
         transform.Find("Panel/Close").GetComponent<UIButton>().onClick.Add(new EventDelegate(Close));

@@ -5,20 +5,16 @@ using UnityEngine;
  */
 public class ScenceLoading
 {
-	private static int _maskCount;
-
 	public static void Loading(GameObject parent, string sceneName)
 	{
 		MakeMask(parent, "Loading", 1f);
 		Application.LoadLevel(sceneName);
 	}
 
-	//遮罩名唯一，调用者以GameObject.Find(name)找回
+	//调用者以GameObject.Find(name)找回
 	public static GameObject CreateLoadingMask(float alpha)
 	{
-		GameObject root = ApplicationInit.uiRoot != null ? ApplicationInit.uiRoot : GameObject.Find("UI Root");
-		_maskCount++;
-		return MakeMask(root, "LoadingMask" + _maskCount, alpha);
+		return MakeMask(ApplicationInit.uiRoot, "LoadingMask", alpha);
 	}
 
 	private static GameObject MakeMask(GameObject parent, string name, float alpha)

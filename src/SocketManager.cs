@@ -10,15 +10,13 @@ using System.Threading;
 /// command + JSON, the server answers the same way. The receive thread only queues the frames
 /// (receive() takes them); TelsavanSocket hands them to MessageHandler on the main loop.
 /// The target is the chosen server (Global.LAST_SERVER) or, before one is chosen, the
-/// config rows default_ip/default_port. It connects on send when not connected or when
-/// LAST_SERVER changed.
+/// config rows default_ip/default_port. It connects on send when not connected.
 /// </summary>
 public class SocketManager
 {
     public enum STATE
     {
         CONNECTED,
-        CONNECTING,
         DISCONNECT
     }
 
@@ -30,26 +28,21 @@ public class SocketManager
     private const int CONNECT_TIMEOUT = 3000;
 
     private static SocketManager _instance;
-    private static readonly object _instanceLock = new object();
 
     private readonly object _lock = new object();
     private readonly Queue<Message> _received = new Queue<Message>();
     private TcpClient _client;
     private NetworkStream _stream;
-    private int _server;
     private volatile STATE _state = STATE.DISCONNECT;
     private volatile bool _closed;
 
     public static SocketManager GetInstance()
     {
-        lock (_instanceLock)
+        if (_instance == null)
         {
-            if (_instance == null)
-            {
-                _instance = new SocketManager();
-            }
-            return _instance;
+            _instance = new SocketManager();
         }
+        return _instance;
     }
 
     public bool isConnect()
@@ -72,7 +65,7 @@ public class SocketManager
 
     public void send(string message, string command)
     {
-        if (!isConnect() || _server != Global.LAST_SERVER)
+        if (!isConnect())
         {
             connect();
         }
@@ -138,7 +131,6 @@ public class SocketManager
             port = ConfigDao.getIntValue("default_port");
         }
 
-        _state = STATE.CONNECTING;
         TcpClient client = new TcpClient();
         try
         {
@@ -162,7 +154,6 @@ public class SocketManager
         {
             _client = client;
             _stream = stream;
-            _server = server;
             _state = STATE.CONNECTED;
         }
         thread = new Thread(() => read(client, stream));

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using Mono.Data.Sqlite;
 
 /// <summary>
-/// Opens or creates Swordman.sqlite with every table the DAOs use and the config rows the code
-/// reads. Column order matters where a DAO reads "select *" by index (server, mail).
+/// Opens or creates Swordman.sqlite with every table the DAOs use (Treasure is made by
+/// TreasureDao.CreateTable when the treasures are imported) and the config rows the code reads. Column order matters where a DAO reads "select *" by index (server, mail).
 /// </summary>
 public class SqliteInit
 {
@@ -20,8 +20,7 @@ public class SqliteInit
         "Gears (GID integer PRIMARY KEY, Content text)",
         "GearSuit (SuitID integer PRIMARY KEY, Content text)",
         "Meridian (ID integer PRIMARY KEY, Content text)",
-        "Roads (main integer, sub integer, content text, PRIMARY KEY (main, sub))",
-        "Treasure (id integer, lv integer, content text)"
+        "Roads (main integer, sub integer, content text, PRIMARY KEY (main, sub))"
     };
 
     private static readonly string[,] Configs = {

@@ -40,7 +40,7 @@ public class Sweep : MonoBehaviour
 		Gear loot = stage.LootGear();
 		if (loot != null)
 		{
-			lootText = "[" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-]";
+			lootText = GameUtils.getInstance().ColouredName(loot);
 			if ((int)loot.Material < 5 && (GameUtils.IsSellAble(loot) || sm.IsGearRepoFull()))
 			{
 				gold += loot.Value();
