@@ -36,15 +36,15 @@ namespace StandIn
         public string Name = string.Empty;
         /// <summary>Whether w002 has created the character (and given the starter kit).</summary>
         public bool Created;
-        public int School = 1, Map = 1, Step = 1, Root, MaxGear = 50, Day;
+        public int School = 1, Map = 1, Step = 1, MaxGear = 50, Day;
         public long Exp, Cash = 200, Coin = 2000, Power = 200, BossCoin = 1, PvpCoin = 5;
-        public long Godpoint, Meridians, Transmigration, Paid, AlchemyExp;
+        public long Godpoint, Meridians, Transmigration, AlchemyExp;
         public int Elo = 1000, BuyBossTimes, BuyFastTimes, AlchemyFree = 3, NextGuid = 1;
         public string AutoSale = "0,0,0,0,0";
         public List<GearItem> Gears = new List<GearItem>();
         public string[] Equip = NewStrings(14);
         public SortedDictionary<string, int> Items = new SortedDictionary<string, int>(StringComparer.Ordinal);
-        public int[] Jinmai = new int[9], Roads = new int[9], Ep = new int[12];
+        public int[] Jinmai = new int[9], Roads = new int[9];
         public int[] PetList = new int[4], PetExp = new int[4];
         public int Pet;
         public string[] PetEquips = NewStrings(8);
@@ -83,18 +83,6 @@ namespace StandIn
             }
         }
 
-        /// <summary>GameUtils.GetVip over the paid total "pd".</summary>
-        public int Vip
-        {
-            get
-            {
-                int[] paid = { 10, 100, 500, 1000, 2000 };
-                int v = 0;
-                while (v < paid.Length && Paid >= paid[v]) v++;
-                return v;
-            }
-        }
-
         public int Item(string id)
         {
             int n;
@@ -105,6 +93,24 @@ namespace StandIn
         public void AddItem(string id, int n)
         {
             Items[id] = Math.Max(0, Item(id) + n);
+        }
+
+        /// <summary>Adds n of a resource by its shop id: 200 meridians, 201 transmigration, 202 coin,
+        /// 203 power, 204 godpoint, 205 cash, 206 boss coin; false for any other id.</summary>
+        public bool AddResource(int id, long n)
+        {
+            switch (id)
+            {
+                case 200: Meridians += n; break;
+                case 201: Transmigration += n; break;
+                case 202: Coin += n; break;
+                case 203: Power += n; break;
+                case 204: Godpoint += n; break;
+                case 205: Cash += n; break;
+                case 206: BossCoin += n; break;
+                default: return false;
+            }
+            return true;
         }
 
         /// <summary>Gives the gear a new guid; consumables (ids &gt;= 30000) go to Items, the rest to
@@ -128,6 +134,27 @@ namespace StandIn
             return Gears.Find(g => g.Guid == guid);
         }
 
+        /// <summary>A gear in the backpack or worn; slot is its Equip index when worn (for writing it
+        /// back), else -1.</summary>
+        public GearItem FindGear(int guid, out int slot)
+        {
+            GearItem g = FindGear(guid);
+            slot = Array.FindIndex(Equip, c => c.Length > 0 && GearItem.Parse(c).Guid == guid);
+            if (g == null && slot > 0) g = GearItem.Parse(Equip[slot]);
+            return g;
+        }
+
+        /// <summary>Sells a backpack gear for Content.GearValue coin: the price, 0 without the gear.</summary>
+        public int Sell(int guid)
+        {
+            GearItem g = FindGear(guid);
+            if (g == null) return 0;
+            Gears.Remove(g);
+            int price = Content.GearValue(g.Id);
+            Coin += price;
+            return price;
+        }
+
         /// <summary>Daily counters: purchases reset, PvP and boss coins refilled.</summary>
         public void NewDay()
         {
@@ -140,11 +167,11 @@ namespace StandIn
             BossCoin = Math.Max(BossCoin, 1);
         }
 
-        /// <summary>The treasure object, with the unlocks the client applies itself (level 20, VIP).</summary>
+        /// <summary>The treasure object, with the unlock the client applies itself at level 20 (its
+        /// VIP unlock never comes: the stand-in's players have paid nothing).</summary>
         public JsonData TreasureJson()
         {
             if (Level >= 20) Treasure["treasureList"][0] = 1;
-            if (Vip > 0) Treasure["treasureList"][2] = 1;
             return Treasure;
         }
 
@@ -181,7 +208,7 @@ namespace StandIn
                 s["minDex"] = (5 + lv * 2).ToString();
                 s["maxDex"] = (10 + lv * 3).ToString();
                 s["crt"] = s["dodge"] = s["hit"] = s["pvp"] = "0";
-                s["skills"] = GameServer.J("a", new[] { 0, 0, 0, 0, 0 })["a"];
+                s["skills"] = GameServer.V(new[] { 0, 0, 0, 0, 0 });
             }
             s["uid"] = Uid;
             s["rank"] = rank;
