@@ -3,8 +3,8 @@
 // "ApplicationInit" GameObject, which carries LJSDK. Sign-in accepts any non-empty customparams as
 // the account; billing always answers unpaid (onPayFail).
 using System;
-using System.Security.Cryptography;
 using System.Text;
+using ImmortalSoul;
 using UnityEngine;
 
 namespace com.unity3d.player
@@ -30,17 +30,6 @@ namespace com.unity3d.player
                 + Pair("token", Md5(customparams + ":" + uid)) + "," + Pair("channeluid", ChannelId + "_" + uid) + ","
                 + Pair("customparams", customparams) + "," + Pair("channellabel", ChannelLabel) + "}";
             UnityPlayer.UnitySendMessage(Receiver, "onLoginSuccess", json);
-        }
-
-        public void Logout(string customparams)
-        {
-            UnityPlayer.UnitySendMessage(Receiver, "onLogout", customparams ?? string.Empty);
-        }
-
-        public void charge(string itemName, int unitPrice, int defaultCount, string callBackInfo, string callBackUrl)
-        {
-            Debug.Log("channel SDK stand-in: charge " + itemName + " x" + defaultCount + " answered unpaid");
-            UnityPlayer.UnitySendMessage(Receiver, "onPayFail", "unpaid");
         }
 
         // The callback URL is never dialled.
@@ -71,17 +60,6 @@ namespace com.unity3d.player
             Debug.Log("channel SDK stand-in: releaseResource");
         }
 
-        // [sic] the name LJSDK calls. No manifest here: every key reads as empty.
-        public string getMainifestMetaData(string name)
-        {
-            return string.Empty;
-        }
-
-        public string getChannelLabel()
-        {
-            return ChannelLabel;
-        }
-
         private static string Pair(string key, string value)
         {
             StringBuilder sb = new StringBuilder("\"" + key + "\":\"");
@@ -96,12 +74,7 @@ namespace com.unity3d.player
 
         private static string Md5(string text)
         {
-            using (MD5 md5 = MD5.Create())
-            {
-                StringBuilder sb = new StringBuilder();
-                foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("x2"));
-                return sb.ToString();
-            }
+            return ResmgrNative.Md5(Encoding.UTF8.GetBytes(text));
         }
     }
 }

@@ -147,10 +147,9 @@ namespace gotye
             return user;
         }
 
-        // The message is kept with its receiver. The login user's own message is answered by
-        // onSendMessage (as the SDK does, it does not come back as onReceiveMessage too: BattleField
-        // would show it twice); a message of another user reaches onReceiveMessage while the login
-        // user is in that room.
+        // The message (always the login user's own: CreateTextMessage makes it) is kept with its
+        // receiver and answered by onSendMessage (as the SDK does, it does not come back as
+        // onReceiveMessage too: BattleField would show it twice).
         public void SendMessage(GotyeMessage message)
         {
             if (message == null || message.Receiver == null || loginUser == null)
@@ -161,12 +160,7 @@ namespace gotye
             List<GotyeMessage> list;
             if (!messages.TryGetValue(message.Receiver.ID, out list)) messages[message.Receiver.ID] = list = new List<GotyeMessage>();
             list.Add(message);
-            bool own = message.Sender != null && message.Sender.Name == loginUser.Name;
-            EngineHost.Post(() =>
-            {
-                if (own) Each<GotyeMonoBehaviour>(l => l.onSendMessage(GotyeStatusCode.CodeOK, message));
-                else if (entered.Contains(message.Receiver.ID)) Each<GotyeMonoBehaviour>(l => l.onReceiveMessage(message));
-            });
+            EngineHost.Post(() => Each<GotyeMonoBehaviour>(l => l.onSendMessage(GotyeStatusCode.CodeOK, message)));
         }
 
         public void PlayMessage(GotyeMessage message)

@@ -10,8 +10,7 @@ namespace gotye
         public long Date { get; private set; }
         public string Text { get; private set; }
 
-        // Internal so that a test can also make a message of another user and send it.
-        internal GotyeMessage(GotyeUser sender, GotyeChatTarget receiver, string text)
+        private GotyeMessage(GotyeUser sender, GotyeChatTarget receiver, string text)
         {
             Sender = sender;
             Receiver = receiver;

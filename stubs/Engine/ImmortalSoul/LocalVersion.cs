@@ -31,10 +31,11 @@ namespace ImmortalSoul
                 get { return ResDir + "/" + name; }
             }
 
-            // Queues the download; ResmgrNative.Update runs it and calls onDown on the main thread.
+            // Queues the download; ResmgrNative.Update runs it, checks its hash (the game always asks
+            // to: checkHash is always true) and calls onDown on the main thread.
             public void Download(Action<ResInfo, Exception> onDown, bool checkHash)
             {
-                ResmgrNative.Instance.AddTask(this, onDown, checkHash);
+                ResmgrNative.Instance.AddTask(this, onDown);
             }
         }
 

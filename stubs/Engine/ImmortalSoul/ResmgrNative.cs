@@ -46,7 +46,6 @@ namespace ImmortalSoul
         {
             public LocalVersion.ResInfo res;
             public Action<LocalVersion.ResInfo, Exception> onDown;
-            public bool checkHash;
             public byte[] data;
             public Exception error;
             public volatile bool finished;
@@ -72,17 +71,12 @@ namespace ImmortalSoul
             get { return state; }
         }
 
+        // checkRemote: the game always passes true (the remote list is always fetched).
         public void BeginInit(string remoteURL, Action<Exception> onInit, IEnumerable<string> groups, int taskcount, bool checkRemote)
         {
             this.remoteURL = (remoteURL ?? string.Empty).TrimEnd('/');
             this.taskcount = Math.Max(1, taskcount);
             local = LocalVersion.Load();
-            if (!checkRemote)
-            {
-                remote = new LocalVersion();
-                EngineHost.Post(() => onInit(null));
-                return;
-            }
             string url = this.remoteURL + "/version.json";
             Thread thread = new Thread(() =>
             {
@@ -126,9 +120,9 @@ namespace ImmortalSoul
             this.finish = finish;
         }
 
-        internal void AddTask(LocalVersion.ResInfo res, Action<LocalVersion.ResInfo, Exception> onDown, bool checkHash)
+        internal void AddTask(LocalVersion.ResInfo res, Action<LocalVersion.ResInfo, Exception> onDown)
         {
-            waiting.Enqueue(new Task { res = res, onDown = onDown, checkHash = checkHash });
+            waiting.Enqueue(new Task { res = res, onDown = onDown });
             state.total++;
             state.totalsize += res.size;
         }
@@ -184,7 +178,7 @@ namespace ImmortalSoul
         {
             LocalVersion.ResInfo res = task.res;
             Exception err = task.error;
-            if (err == null && task.checkHash && !string.Equals(Md5(task.data), res.hash, StringComparison.OrdinalIgnoreCase))
+            if (err == null && !string.Equals(Md5(task.data), res.hash, StringComparison.OrdinalIgnoreCase))
                 err = new Exception("hash mismatch: " + res.name);
             if (err == null)
             {
@@ -230,7 +224,8 @@ namespace ImmortalSoul
             }
         }
 
-        private static string Md5(byte[] data)
+        // Lowercase hex of the data's MD5 (also the channel SDK's and SystemInfo's stand-ins use it).
+        internal static string Md5(byte[] data)
         {
             using (MD5 md5 = MD5.Create())
             {

@@ -7,7 +7,6 @@ public class UIWidget : MonoBehaviour
 {
     public Color color = Color.white;
     public int depth;
-    public int width = 100;
     // Blank widgets are as tall as the game's log panel (BattleField keeps height / 29 log lines).
     public int height = 600;
 }

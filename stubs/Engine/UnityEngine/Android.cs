@@ -23,14 +23,7 @@ namespace UnityEngine
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
-            object value = null;
-            FieldInfo f = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
-            if (f != null) value = f.GetValue(null);
-            else
-            {
-                PropertyInfo p = type.GetProperty(fieldName, BindingFlags.Public | BindingFlags.Static);
-                if (p != null) value = p.GetValue(null, null);
-            }
+            object value = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static).GetValue(null);
             if (typeof(FieldType) == typeof(AndroidJavaObject)) return (FieldType)(object)new AndroidJavaObject(value);
             return (FieldType)value;
         }
@@ -38,10 +31,10 @@ namespace UnityEngine
         private object Invoke(string methodName, object[] args)
         {
             if (type == null) throw new Exception("AndroidJavaObject: no object to call " + methodName + " on");
-            MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
             if (m == null) throw new Exception("AndroidJavaObject: no method " + methodName + " on " + type.FullName);
-            try { return m.Invoke(m.IsStatic ? null : target, args); }
+            try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { throw e.InnerException; }
         }
 

@@ -99,8 +99,7 @@ namespace UnityEngine
             {
                 if (mb.destroyed || mb.started || !mb.awoken || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                 mb.started = true;
-                object r = CallMessage(mb, "Start");
-                if (r is IEnumerator) StartCoroutine(mb, (IEnumerator)r, "Start");
+                CallMessage(mb, "Start");
             }
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.destroyed && mb.started && mb.enabled && mb.gameObject.activeInHierarchy) CallMessage(mb, "Update");
@@ -247,8 +246,7 @@ namespace UnityEngine
         // Runs the routine to its first yield at once, as the engine does.
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
-            Coroutine c = new Coroutine { owner = owner, methodName = name };
-            c.stack.Push(routine);
+            Coroutine c = new Coroutine { owner = owner, methodName = name, routine = routine };
             Step(c);
             if (!c.done) coroutines.Add(c);
             return c;
@@ -264,32 +262,20 @@ namespace UnityEngine
         {
             if (c.wait is WaitForSeconds) return Now >= c.waitUntil;
             if (c.wait is WWW) return ((WWW)c.wait).isDone;
-            if (c.wait is Coroutine) return ((Coroutine)c.wait).done;
             return frameCount > c.steppedFrame;
         }
 
         private static void Step(Coroutine c)
         {
             c.steppedFrame = frameCount;
-            while (!c.done)
-            {
-                IEnumerator top = c.stack.Peek();
-                bool moved;
-                try { moved = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); c.done = true; return; }
-                if (c.done) return;
-                if (!moved)
-                {
-                    c.stack.Pop();
-                    if (c.stack.Count == 0) c.done = true;
-                    continue;
-                }
-                object y = top.Current;
-                if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
-                c.wait = y;
-                if (y is WaitForSeconds) c.waitUntil = Now + ((WaitForSeconds)y).seconds;
-                return;
-            }
+            bool moved;
+            try { moved = c.routine.MoveNext(); }
+            catch (Exception e) { Debug.LogException(e); c.done = true; return; }
+            if (c.done) return;
+            if (!moved) { c.done = true; return; }
+            object y = c.routine.Current;
+            c.wait = y;
+            if (y is WaitForSeconds) c.waitUntil = Now + ((WaitForSeconds)y).seconds;
         }
 
         // Calls a method of the object's scripts by name (any visibility); true when one exists.
@@ -319,13 +305,11 @@ namespace UnityEngine
             catch (TargetInvocationException e) { throw e.InnerException; }
         }
 
-        private static object CallMessage(MonoBehaviour mb, string message)
+        private static void CallMessage(MonoBehaviour mb, string message)
         {
             MethodInfo m = Find(mb.GetType(), message, null);
-            if (m == null || m.GetParameters().Length != 0) return null;
-            object result = null;
-            Guard(() => { result = Call(mb, message, null, false); });
-            return result;
+            if (m == null || m.GetParameters().Length != 0) return;
+            Guard(() => Call(mb, message, null, false));
         }
 
         private static MethodInfo Find(Type type, string name, object value)

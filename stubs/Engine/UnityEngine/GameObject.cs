@@ -55,8 +55,8 @@ namespace UnityEngine
         // Lenient: an object lacking the component gets one, as the missing prefab would have had.
         internal Component GetComponent(Type type)
         {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c)) return c;
+            Component c = FindComponent(type);
+            if (c != null) return c;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
             return AddComponent(type);
         }

@@ -49,7 +49,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal string methodName;
-        internal readonly System.Collections.Generic.Stack<IEnumerator> stack = new System.Collections.Generic.Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal object wait;
         internal double waitUntil;
         internal int steppedFrame;

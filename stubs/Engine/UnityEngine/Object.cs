@@ -1,8 +1,5 @@
 // Stand-in for the engine's object model (UnityEngine.Object, Component, Behaviour): not the
 // engine, only what the game's scripts use, run by EngineHost's player loop.
-using System;
-using System.Reflection;
-
 namespace UnityEngine
 {
     public class Object
@@ -43,13 +40,10 @@ namespace UnityEngine
             if (obj != null) EngineHost.DestroyNow(obj);
         }
 
+        // The scripts instantiate GameObjects only.
         public static Object Instantiate(Object original)
         {
-            GameObject go = original as GameObject;
-            if (go != null) return go.Clone(null, true);
-            Component c = original as Component;
-            if (c != null) return c.gameObject.Clone(null, true).GetComponent(c.GetType());
-            return original;
+            return ((GameObject)original).Clone(null, true);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -77,9 +71,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
         public void SendMessageUpwards(string methodName, SendMessageOptions options)
         {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace UnityEngine
@@ -51,15 +50,12 @@ namespace UnityEngine
             return prefab;
         }
 
+        // The scripts load only sprites by type: a blank sprite named after the path's last part.
         public static T Load<T>(string path) where T : Object
         {
-            if (typeof(T) == typeof(Sprite))
-            {
-                Sprite blank = new Sprite();
-                blank.name = path.Substring(path.LastIndexOf('/') + 1);
-                return (T)(Object)blank;
-            }
-            return Load(path) as T;
+            Sprite blank = new Sprite();
+            blank.name = path.Substring(path.LastIndexOf('/') + 1);
+            return (T)(Object)blank;
         }
 
         public static void UnloadUnusedAssets() { }
@@ -92,22 +88,20 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
 
-        public static int GetInt(string key, int defaultValue)
+        public static int GetInt(string key)
         {
             string v;
             int i;
-            return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue;
+            return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : 0;
         }
 
         public static void SetString(string key, string value) { Values[key] = value.Replace("\n", " "); Save(); }
-        public static string GetString(string key) { return GetString(key, string.Empty); }
 
-        public static string GetString(string key, string defaultValue)
+        public static string GetString(string key)
         {
             string v;
-            return Values.TryGetValue(key, out v) ? v : defaultValue;
+            return Values.TryGetValue(key, out v) ? v : string.Empty;
         }
 
         public static void Save()
@@ -123,11 +117,7 @@ namespace UnityEngine
         {
             get
             {
-                using (MD5 md5 = MD5.Create())
-                {
-                    byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(Path.GetFullPath(Application.persistentDataPath)));
-                    return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
-                }
+                return ImmortalSoul.ResmgrNative.Md5(Encoding.UTF8.GetBytes(Path.GetFullPath(Application.persistentDataPath)));
             }
         }
 

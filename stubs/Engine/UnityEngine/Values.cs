@@ -81,7 +81,7 @@ namespace UnityEngine
     }
 
     public enum RuntimePlatform { IPhonePlayer, Android }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
     public enum KeyCode { None, Escape }
 }
 
