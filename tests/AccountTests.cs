@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -9,29 +8,21 @@ using Xunit;
 /// </summary>
 public class AccountTests
 {
-    /// <summary>Sends one request in a message box and plays on until its reply is handled.</summary>
-    static void Ask(World w, MessageStructure m)
-    {
-        bool done = false;
-        TelsavanSocket.SendSingleMessage(null, m, () => done = true);
-        w.RunUntil(() => done, 10);
-    }
-
     [Fact]
     public void MailIsStoredOnceAndItsGiftFillsTheBagAndJewelleryOnlyOnce()
     {
         using (World w = new World())
         {
             w.EnterGame();
-            Ask(w, UserCommand.MailInfo());
-            Ask(w, UserCommand.MailInfo()); // the stand-in hands each mail out once: an empty list adds nothing
+            w.Ask(UserCommand.MailInfo());
+            w.Ask(UserCommand.MailInfo()); // the stand-in hands each mail out once: an empty list adds nothing
             Assert.Equal(1, MailDao.getMailCount());
             Mail mail = MailDao.getList().Values.Single();
             Assert.Equal("初入江湖", MailDao.getInfo(mail.id).title);
             Assert.Equal(mail.gift, MailDao.getAllGift().Single());
 
             int gears = Swordman.Instance.Gears.Count;
-            Ask(w, UserCommand.ReciveMail(mail.gift, null));
+            w.Ask(UserCommand.ReciveMail(mail.gift, null));
             Assert.Equal(gears + 1, Swordman.Instance.Gears.Count);
             Assert.Equal(GameUtils.GearPostion.Kuzi, Swordman.Instance.Gears.Last().Postion);
             Assert.Equal(3, Swordman.Instance.GetJewelleryVolume("30000")); // two from the start, one from the mail
@@ -39,7 +30,7 @@ public class AccountTests
             Assert.Equal(2, MailDao.getInfo(mail.id).status);
             Assert.Empty(MailDao.getAllGift());
 
-            Ask(w, UserCommand.ReciveMail(mail.gift, null)); // refused (ret 1): nothing more
+            w.Ask(UserCommand.ReciveMail(mail.gift, null)); // refused (ret 1): nothing more
             Assert.Equal(gears + 1, Swordman.Instance.Gears.Count);
             Assert.Equal(3, Swordman.Instance.GetJewelleryVolume("30000"));
         }
@@ -52,20 +43,20 @@ public class AccountTests
         {
             w.EnterGame();
             Swordman.Instance.Jinmai = null;
-            Ask(w, UserCommand.MeridiansInfo(3));
+            w.Ask(UserCommand.MeridiansInfo(3));
             Assert.Equal(new int[9], Swordman.Instance.Jinmai);
             Character before = Swordman.Instance.GetCharacter();
 
-            Ask(w, UserCommand.AcupointUpgrade(1)); // 阴维脉 1: 200 coin, 20 power
+            w.Ask(UserCommand.AcupointUpgrade(1)); // 阴维脉 1: 200 coin, 20 power
             Assert.Equal(0, (int)MeridiansUpgrade.result["ret"]);
             Assert.Equal(MeridiansUpgrade.result["c"].ToString(), Swordman.Instance.Coin);
             Assert.Equal(MeridiansUpgrade.result["q"].ToString(), Swordman.Instance.Power);
-            Ask(w, UserCommand.alchemy(3));
-            Ask(w, UserCommand.alchemy(3)); // two meridian points brewed
-            Ask(w, UserCommand.MeridiansInfo(5)); // circulation 1: 1000 coin, 100 power, one point
+            w.Ask(UserCommand.alchemy(3));
+            w.Ask(UserCommand.alchemy(3)); // two meridian points brewed
+            w.Ask(UserCommand.MeridiansInfo(5)); // circulation 1: 1000 coin, 100 power, one point
             Assert.Equal(MeridiansUpgrade.result["c"].ToString(), Swordman.Instance.Coin);
             Assert.Equal("1", Swordman.Instance.Meridians);
-            Ask(w, UserCommand.MeridiansInfo(3));
+            w.Ask(UserCommand.MeridiansInfo(3));
             Assert.Equal(new[] { 1, 0, 0, 0, 0, 0, 0, 0, 1 }, Swordman.Instance.Jinmai);
 
             // Meridian 101 gives strength 10, circulation 1000 strength/speed/def 30 and hp 150.
@@ -76,7 +67,7 @@ public class AccountTests
             Assert.True(int.Parse(after.Maxhp) > int.Parse(before.Maxhp));
 
             Swordman.Instance.Coin = "7"; // circulation 2 is refused: too poor
-            Ask(w, UserCommand.MeridiansInfo(5));
+            w.Ask(UserCommand.MeridiansInfo(5));
             Assert.Equal(1, (int)MeridiansUpgrade.result["ret"]);
             Assert.Equal("7", Swordman.Instance.Coin);
             Assert.Equal("1", Swordman.Instance.Meridians);
@@ -89,11 +80,11 @@ public class AccountTests
         using (World w = new World())
         {
             w.EnterGame();
-            Ask(w, UserCommand.alchemy(1));
+            w.Ask(UserCommand.alchemy(1));
             Assert.Equal("31108", Alchemy.result.GetStringValue("i"));
-            Ask(w, UserCommand.alchemyStatus(0));
+            w.Ask(UserCommand.alchemyStatus(0));
             Assert.Equal(2, Alchemy.result.GetIntValue("f"));
-            Ask(w, UserCommand.alchemyUseCash(1));
+            w.Ask(UserCommand.alchemyUseCash(1));
             Assert.Equal(3, Alchemy.result.GetIntValue("f"));
         }
     }
@@ -127,13 +118,7 @@ public class AccountTests
     {
         using (World w = new World())
         {
-            w.Launch();
-            LJSDK.Instance.Login("player1"); // channel login: pay only reaches the SDK after it
-            w.RunUntil(() => Application.loadedLevelName == "RegisterNewPlayer");
-            w.Tick();
-            World.Find("UI Root").GetComponent<RegisterNewPlayer>().StartToGame();
-            w.RunUntil(() => Application.loadedLevelName == "GameMaster");
-            w.Tick();
+            w.EnterGame(() => LJSDK.Instance.Login("player1")); // channel login: pay only reaches the SDK after it
 
             PaymentDao.addTradeInfo("receipt-1");
             Assert.Single(PaymentDao.getAllTradeRecords());

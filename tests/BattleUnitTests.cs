@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -56,14 +55,10 @@ public class BattleUnitTests : IDisposable
     }
 
     /// <summary>The skills as the hot update imports them, into the device database.</summary>
-    static void LoadSkills(params int[] ids)
+    static void LoadSkills()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
         File.Copy(Path.Combine(World.Root, "data/StreamingAssets/Swordman.sqlite"), Path.Combine(Application.persistentDataPath, "Swordman.sqlite"), true);
-        foreach (JsonData s in JsonMapper.ToObject(File.ReadAllText(Path.Combine(World.Root, "data/update/data/skills.json"))))
-        {
-            if (Array.IndexOf(ids, (int)s["id"]) >= 0) SkillDao.AddEncodedRecord((int)s["id"], s.ToJson());
-        }
+        World.Import("skills", File.ReadAllText(Path.Combine(World.Root, "data/update/data/skills.json")));
     }
 
     [Fact]
@@ -129,7 +124,7 @@ public class BattleUnitTests : IDisposable
     [Fact]
     public void BuffsAndDebuffsHoldForTheirRoundsThenExpire()
     {
-        LoadSkills(2, 7);
+        LoadSkills();
         BattleUnit me = Unit("Player", skills: new[] { 2, 7, 0, 0, 0 });
         Attack cast = me.MakeAttack();                 // 护剑式: 30% less damage for 3 rounds
         Assert.Equal(Attack.AttackType.SelfMagic, cast.Type);
@@ -188,7 +183,7 @@ public class BattleUnitTests : IDisposable
     [Fact]
     public void DrainHealAndLifeCostActOnTheCaster()
     {
-        LoadSkills(32, 16, 38);
+        LoadSkills();
         BattleUnit me = Unit("Player", hp: 500, skills: new[] { 32, 16, 38, 0, 0 });
         BattleUnit foe = Unit("enemy1");
         Attack drain = me.MakeAttack();

@@ -59,9 +59,7 @@ public class CultivationTests
             w.RunUntil(() => Application.loadedLevelName == "GameMaster", 5);
             w.Tick();
             World.Find("UI Root/BattleField").SetActive(false);
-            bool done = false;
-            TelsavanSocket.SendSingleMessage(World.Find("UI Root"), SwordmanCommand.GetResouceInfo(), () => done = true);
-            w.RunUntil(() => done, 10);
+            w.Ask(SwordmanCommand.GetResouceInfo());
             Assert.Equal(new[] { power + all[0], coin + all[1], cash + all[2] }, new[] { s.GetPower(), s.GetCoin(), s.GetCash() });
         }
     }

@@ -48,8 +48,7 @@ public class InventoryTests
         {
             Pets pets = Swordman.Instance.Pets;
             pets.petList = new[] { 1, 0, 0, 1 };
-            PetHouse house = PetHouse.CallPetHosue(World.Find("UI Root"));
-            w.Tick();
+            PetHouse house = w.Open<PetHouse>("PetHouse", "UI Root/PetHouse(Clone)");
             Assert.True(Child(house, "Pet/PetSelector/PetList/Pet1/Selected").activeSelf);
             Assert.Equal("5/10", Label(house, "Pet/Action/potion/icon/Label"));
 
@@ -85,8 +84,7 @@ public class InventoryTests
             List<Gear> bag = Loot(w, 13090, 13091);
             Gear first = bag[0], second = bag[1];
             Swordman.Instance.Pets.petList[0] = 1;
-            PetHouse house = PetHouse.CallPetHosue(World.Find("UI Root"));
-            w.Tick();
+            PetHouse house = w.Open<PetHouse>("PetHouse", "UI Root/PetHouse(Clone)");
 
             // no necklace in the bag: the selector says so
             house.ShowGearSelector(Child(house, "Pet/PetAvator/pos2"));
@@ -118,20 +116,19 @@ public class InventoryTests
         }
     }
 
-    const string Grid = "UI Root/Jewellerybox(Clone)/Repo/Gears/View/Grid/";
+    const string Box = "UI Root/Jewellerybox(Clone)", Grid = Box + "/Repo/Gears/View/Grid/";
 
     [Fact]
     public void BoxesListGemsOrPotionsAndTheTappedIdCombinesSetsAndDrinks()
     {
         using (World w = World.AtPanels())
         {
-            GameObject root = World.Find("UI Root");
-            JewelleryBox gems = JewelleryBox.CallJewelleryBox(root);
+            JewelleryBox gems = w.Open<JewelleryBox>("JewelleryBox", Box);
             Assert.Equal("x2", Label(gems, "Repo/Gears/View/Grid/30000_Jewellery/Count"));
             Assert.Null(World.Find(Grid + "31205_Jewellery"));
             Assert.False(Child(gems, "Empty").activeSelf);
             UnityEngine.Object.DestroyImmediate(gems.gameObject);
-            JewelleryBox potions = JewelleryBox.CallPotionBox(root);
+            JewelleryBox potions = w.Open<JewelleryBox>("PotionBox", Box);
             Assert.Equal("仙草囊", Label(potions, "Repo/bg/Label"));
             Assert.Equal("x10", Label(potions, "Repo/Gears/View/Grid/31205_Jewellery/Count"));
             Assert.Null(World.Find(Grid + "30000_Jewellery"));
@@ -147,7 +144,7 @@ public class InventoryTests
             Reload(w);
             Assert.Equal(9, Swordman.Instance.GetJewelleryVolume("31108"));
 
-            gems = JewelleryBox.CallEmptyJewelleryBox(root);
+            gems = JewelleryBox.CallEmptyJewelleryBox(World.Find("UI Root"));
             gems.SetCallBack(send);
             gems.LoadJewelleryBox(true);
             command = id => SwordmanCommand.JewelleryCombine(id, 1);
@@ -180,7 +177,7 @@ public class InventoryTests
         {
             List<Gear> bag = Loot(w, 10020, 10021, 10022); // classes Bai, Lv, Lan
             int value = bag[0].Value() + bag[1].Value();
-            GearRepo repo = GearRepo.CallGearRepo(World.Find("UI Root"));
+            GearRepo repo = w.Open<GearRepo>("GearRepo", "UI Root/GearRepo(Clone)");
             Assert.Equal(3, repo.transform.Find("Repo/Gears/View/Grid").GetComponent<UIGrid>().GetChildList().Count);
             Assert.Equal("3/50", Label(repo, "Repo/ActionBar/Size/Cout"));
 

@@ -13,27 +13,12 @@ public class ProfileTests
     const string Bowl = "UI Root/TreasureSelect", Slot = Bowl + "/Treasure/TreasureSelector/TreasureList/Treasure";
     const string Info = "UI Root/PlayerInfo(Clone)";
 
-    static T Open<T>(World w, string button, string path) where T : Component
-    {
-        World.Menu(button);
-        w.Tick();
-        return World.Find(path).GetComponent<T>();
-    }
-
-    /// <summary>Sends a request in a message box and runs the loop until its reply is handled.</summary>
-    static void Ask(World w, MessageStructure m)
-    {
-        bool done = false;
-        TelsavanSocket.SendSingleMessage(World.Find("UI Root"), m, () => done = true);
-        w.RunUntil(() => done, 10);
-    }
-
     [Fact]
     public void RoadListShowsEachRoadsNextStageGivesAnOpenOnesRewardsAndRefusesAClosedOne()
     {
         using (World w = World.AtPanels())
         {
-            RoadList list = Open<RoadList>(w, "RoadList", Road);
+            RoadList list = w.Open<RoadList>("RoadList", Road);
             w.RunUntil(() => World.Find(Grid + "0") != null, 10);
             Assert.Equal(new[] { "7", "8", "0", "1", "2", "3", "4", "5", "6" },
                 World.Find(Grid.TrimEnd('/')).transform.Cast<Transform>().Select(t => t.name));
@@ -71,7 +56,7 @@ public class ProfileTests
             // the server agrees (u011's reply carries its road progress, and road 7 is the soul)
             w.RunUntil(() => s.Soul == "1", 10);
             Assert.Equal(new[] { 1, 0, 0, 0, 0, 0, 0, 1, 0 }, s.Roads);
-            Ask(w, SwordmanCommand.GetResouceInfo());
+            w.Ask(SwordmanCommand.GetResouceInfo());
             Assert.Equal(coin, s.GetCoin());
             Assert.Equal(cash + 50, s.GetCash());
             Assert.Equal(power - 100, s.GetPower());
@@ -91,7 +76,7 @@ public class ProfileTests
         Shop.storeType = 2;
         TelsavanSocket.SendMessageSilently(UserCommand.buyGoods(223, 3000, 997, new Gear(), "三清龙灵戒"));
         TelsavanSocket.SendMessageSilently(SwordmanCommand.GetPlayerInfo());
-        Ask(w, SwordmanCommand.GetResouceInfo());
+        w.Ask(SwordmanCommand.GetResouceInfo());
         Assert.Equal(20, Swordman.Instance.GetLevel());
         Assert.Equal("1", Swordman.Instance.treasure["treasureList"][3].ToString());
     }
@@ -108,7 +93,7 @@ public class ProfileTests
         using (World w = World.AtPanels())
         {
             // a new character's bowl is locked
-            TreasureSelect bowl = Open<TreasureSelect>(w, "TreasureSelect", Bowl);
+            TreasureSelect bowl = w.Open<TreasureSelect>("TreasureSelect", Bowl);
             bowl.ChangeTreasure(World.Find(Slot + "1"));
             Assert.Equal("聚宝盆未开启", World.Toast());
             bowl.Close();
@@ -116,7 +101,7 @@ public class ProfileTests
 
             LevelTwentyWithTheRing(w);
             Swordman s = Swordman.Instance;
-            bowl = Open<TreasureSelect>(w, "TreasureSelect", Bowl);
+            bowl = w.Open<TreasureSelect>("TreasureSelect", Bowl);
             bowl.ChangeTreasure(World.Find(Slot + "1"));
             Assert.Equal("祭出", World.Text(Bowl + "/Treasure/TreasureSelector/TreasureList/up/Label"));
             Assert.Null(World.Find(Bowl + "/Treasure/Action"));
@@ -179,7 +164,7 @@ public class ProfileTests
             // closed, the server's bowl (u012) is the one the panel left
             bowl.Close();
             w.RunUntil(() => World.Find(Bowl) == null, 5);
-            Ask(w, UserCommand.getTreasure());
+            w.Ask(UserCommand.getTreasure());
             Assert.Equal(4, TreasureValue("treasureId"));
             Assert.Equal(400, TreasureValue("treasureExp", 0));
         }
@@ -197,7 +182,7 @@ public class ProfileTests
         info.Action(World.Find(Info).transform.Find(button).gameObject);
     }
 
-    static void Rename(World w, PlayerInfo info, string name)
+    static void Rename(PlayerInfo info, string name)
     {
         World.Find(Info + "/info/BaseInfo/Name/ChangeName").GetComponent<UIInput>().value = name;
         info.OnChangeNameSubmit();
@@ -220,9 +205,9 @@ public class ProfileTests
             Assert.Equal(TextResource.Instance.Text("vip.detail.4"), World.Text(vip));
 
             // the same name asks nothing; a taken one is refused by the server, nothing spent
-            Rename(w, info, name);
+            Rename(info, name);
             Assert.Null(World.Find(Info + "/SwordmanTips"));
-            Rename(w, info, "青城剑客");
+            Rename(info, "青城剑客");
             Assert.Equal("改名需要花费50宝玉，确定修改？", World.Text(Info + "/SwordmanTips/Text"));
             World.Tap(Info + "/SwordmanTips/Confirm");
             w.RunUntil(() => World.Toast() != null, 10);
@@ -231,7 +216,7 @@ public class ProfileTests
             int cash = s.GetCash();
 
             // a free name costs 50 cash
-            Rename(w, info, "林清风");
+            Rename(info, "林清风");
             World.Tap(Info + "/SwordmanTips/Confirm");
             w.RunUntil(() => s.ScreemName == "林清风", 10);
             Assert.Equal(TextResource.Instance.Text("name.changed"), World.Toast());
@@ -239,7 +224,7 @@ public class ProfileTests
 
             // below 50 cash the dialog offers the payment screen instead
             s.Cash = "49";
-            Rename(w, info, "林清云");
+            Rename(info, "林清云");
             Assert.Equal(TextResource.Instance.FormatedText("generic.not.have.enough.cash", "改名", "50"), World.Text(Info + "/SwordmanTips/Text"));
             World.Tap(Info + "/SwordmanTips/Confirm");
             Assert.NotNull(World.Find("UI Root/Payment"));

@@ -77,6 +77,7 @@ public class ProtocolTests
         using (World w = new World())
         {
             w.EnterGame();
+            // the builders other tests send (mail, meridians, alchemy, PvP, jewellery, potions, receipts) are left out
             MessageStructure[] messages =
             {
                 GameCommand.BeferMatch(1, "1", ""), GameCommand.AfterMatch(1, 1, 3), GameCommand.Inspire(1, 1),
@@ -85,14 +86,9 @@ public class ProtocolTests
                 SangoExCommands.GetItemRepo(), SangoExCommands.GetMegaSlot(), SangoExCommands.BuyInAp(),
                 SangoExCommands.BuyElementViaCash(), SangoExCommands.BuyElementViaAP(new List<string> { "1", "2" }),
                 SangoExCommands.GetSoulCardRepo(), SangoExCommands.SellMasterCardOut(1), SangoExCommands.LevelUp(1),
-                SangoExCommands.Summon(1, 1),
-                PaymentCommand.SendIosIapReceipt("receipt", 7), SystemCommand.getDummyMessage(),
-                SwordmanCommand.AttachJewellery(30001, 1, 0), SwordmanCommand.BuyBossCoin(), SwordmanCommand.BuyPvpCoin(),
-                SwordmanCommand.DrinkPotion(31205), SwordmanCommand.EnchanceGear(1, 1, 1), SwordmanCommand.GearUp(1, 1),
-                SwordmanCommand.GetPvpState(null), SwordmanCommand.GetPvpTop20(), SwordmanCommand.JewelleryCombine(30001, 1),
-                SwordmanCommand.SaveSkillConfig(""), SwordmanCommand.SelloutGear(1),
-                UserCommand.MailInfo(), UserCommand.ReciveMail("", null), UserCommand.MeridiansInfo(3),
-                UserCommand.AcupointUpgrade(1), UserCommand.alchemy(1), UserCommand.alchemyStatus(0), UserCommand.alchemyUseCash(1)
+                SangoExCommands.Summon(1, 1), SystemCommand.getDummyMessage(),
+                SwordmanCommand.BuyBossCoin(), SwordmanCommand.BuyPvpCoin(), SwordmanCommand.EnchanceGear(1, 1, 1),
+                SwordmanCommand.GearUp(1, 1), SwordmanCommand.SaveSkillConfig(""), SwordmanCommand.SelloutGear(1)
             };
             List<string> answered = new List<string>();
             foreach (MessageStructure m in messages)

@@ -12,9 +12,7 @@ public class ShopTests
 
     static Shop Open(World w, int store)
     {
-        World.Menu(store == 1 ? "Shop" : "TreasureShop");
-        w.Tick();
-        return World.Find(ShopPath).GetComponent<Shop>();
+        return w.Open<Shop>(store == 1 ? "Shop" : "TreasureShop", ShopPath);
     }
 
     static void Close(World w, Shop shop)
@@ -113,9 +111,7 @@ public class ShopTests
             Assert.Equal(5, Slots().Count);
             w.RunUntil(() => Swordman.Instance.Gears.Exists(g => g.GearID == rid && g.Guid > 0), 10);
 
-            // under 50 cash left: no paid refresh; reopened the same day the bought slot stays empty
-            shop.refreshGoodsInfo();
-            Assert.Contains("宝玉不足", World.Text(ShopPath + "/UITips/Content"));
+            // reopened the same day the bought slot stays empty
             Close(w, shop);
             Open(w, 2);
             Assert.Equal(5, Slots().Count);

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
-using ImmortalSoul;
 using Mono.Data.Sqlite;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The local store: DAOs through DBHelper on the device database, and the content import.</summary>
@@ -51,7 +48,7 @@ public class StoreTests
         using (new World(false))
         {
             SqliteInit.Init();
-            Import("[{\"main\":1,\"sub\":1,\"name\":\"初入江湖\",\"rule\":0,\"n\":0,\"item\":[[202,1000]]},"
+            World.Import("roads", "[{\"main\":1,\"sub\":1,\"name\":\"初入江湖\",\"rule\":0,\"n\":0,\"item\":[[202,1000]]},"
                 + "{\"main\":3,\"sub\":2,\"name\":\"闯荡\",\"rule\":2,\"n\":3,\"item\":[]}]");
             Roads road = RoadsDao.getRoads(1, 1);
             Assert.Equal("初入江湖", road.name);
@@ -59,19 +56,11 @@ public class StoreTests
             Assert.Equal(3, RoadsDao.getRoads(3, 2).n);
 
             // A record without "sub" fails half way: the table is rolled back to the old rows.
-            Import("[{\"main\":5,\"sub\":1,\"name\":\"新\"},{\"main\":6,\"name\":\"坏\"}]");
+            World.Import("roads", "[{\"main\":5,\"sub\":1,\"name\":\"新\"},{\"main\":6,\"name\":\"坏\"}]");
             Assert.Equal("初入江湖", RoadsDao.getRoads(1, 1).name);
             Assert.Null(RoadsDao.getRoads(5, 1));
-            Import("[{\"main\":5,");
+            World.Import("roads", "[{\"main\":5,");
             Assert.Equal("闯荡", RoadsDao.getRoads(3, 2).name);
         }
-    }
-
-    static void Import(string json)
-    {
-        LocalVersion.ResInfo res = new LocalVersion.ResInfo { name = "data/roads.json", group = "data" };
-        Directory.CreateDirectory(Path.GetDirectoryName(res.LocalPath));
-        File.WriteAllText(res.LocalPath, json);
-        UpdateHandler.FileHandler(res, null);
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using ImmortalSoul;
 using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
@@ -19,7 +20,7 @@ using Xunit;
 public sealed class World : IDisposable
 {
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "swordman-test-" + Guid.NewGuid().ToString("N"));
-    public readonly int Port = FreePort(), HttpPort = FreePort();
+    readonly int Port = FreePort(), HttpPort = FreePort();
     Process server;
 
     public World(bool startServer = true, params string[] serverArgs)
@@ -75,7 +76,7 @@ public sealed class World : IDisposable
         return port;
     }
 
-    public void StartServer(params string[] args)
+    void StartServer(params string[] args)
     {
         string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
         ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --http-port " + HttpPort + " --data \"" + Path.Combine(Root, "data/update") + "\" " + string.Join(" ", args))
@@ -150,6 +151,32 @@ public sealed class World : IDisposable
         root.GetComponent<GameMaster>().Action(root.Find("Menu/" + button).gameObject);
     }
 
+    /// <summary>The panel a menu button opens, one frame on, found at its path.</summary>
+    public T Open<T>(string button, string path) where T : Component
+    {
+        Menu(button);
+        Tick();
+        return GameObject.Find(path).GetComponent<T>();
+    }
+
+    /// <summary>Sends one request in a message box and plays on until its reply is handled.</summary>
+    public void Ask(MessageStructure m)
+    {
+        bool done = false;
+        TelsavanSocket.SendSingleMessage(GameObject.Find("UI Root"), m, () => done = true);
+        RunUntil(() => done, 10);
+    }
+
+    /// <summary>A content file (data/name.json) imported as the hot update imports it
+    /// (UpdateHandler.FileHandler), into the device database.</summary>
+    public static void Import(string name, string json)
+    {
+        LocalVersion.ResInfo res = new LocalVersion.ResInfo { name = "data/" + name + ".json", group = "data" };
+        Directory.CreateDirectory(Path.GetDirectoryName(res.LocalPath));
+        File.WriteAllText(res.LocalPath, json);
+        UpdateHandler.FileHandler(res, null);
+    }
+
     /// <summary>Launch: first-run copy, s001, hot update, up to the Welcome scene.</summary>
     public void Launch()
     {
@@ -157,11 +184,13 @@ public sealed class World : IDisposable
         RunUntil(() => Application.loadedLevelName == "Welcome");
     }
 
-    /// <summary>Launch, device login and a new character, up to the first fight of GameMaster.</summary>
-    public void EnterGame()
+    /// <summary>Launch, a login (the device login unless one is given) and a new character, up to
+    /// the first fight of GameMaster.</summary>
+    public void EnterGame(Action login = null)
     {
         Launch();
-        GameObject.Find("UI Root").GetComponent<GameWelcome>().TryLogin1();
+        if (login != null) login();
+        else GameObject.Find("UI Root").GetComponent<GameWelcome>().TryLogin1();
         RunUntil(() => Application.loadedLevelName == "RegisterNewPlayer");
         Tick();
         GameObject.Find("UI Root").GetComponent<RegisterNewPlayer>().StartToGame();
