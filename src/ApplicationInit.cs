@@ -138,6 +138,7 @@ public class ApplicationInit : MonoBehaviour
             }
             else if (currentGap < 1)
             {
+                _lastIdleGuardTime = Global.getTimestamp();
                 Application.LoadLevel("GameLanucher");
                 LoggerHelper.Log("Idle check exception, time gap less than 1 sec.");
             }

@@ -94,6 +94,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
             //已经在某个房间时，可以不用再进入房间。
             List<GotyeMessage> list = api.GetMessageList(room, true);
             showInListView(list);
+            return;
         }
         else
         {
@@ -352,13 +353,13 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
                     if ((int)loot.Material < 5 && GameUtils.IsSellAble(loot))
                     {
                         gold += loot.Value();
-                        AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000],装备被自动卖出，获得" + gold + " 铜币。[-]");
+                        AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000],装备被自动卖出，获得" + loot.Value() + " 铜币。[-]");
                         loot = null;
                     }
                     else if ((int)loot.Material < 5 && Swordman.Instance.IsGearRepoFull())
                     {
                         gold += loot.Value();
-                        AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000]由于超过装备库上限装备被自动卖出，获得" + gold + " 铜币。[-]");
+                        AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000]由于超过装备库上限装备被自动卖出，获得" + loot.Value() + " 铜币。[-]");
                         loot = null;
                     }
                     else

@@ -601,14 +601,14 @@ public class Character
         return ch;
     }
     /// <summary>
-    /// The pet's bonus tier is level / 10: levels 0–9 are tier 0, 30–39 are tier 3, and tier 4 and
-    /// above hit the default branch, which leaves the raw pet value unscaled and adds it in full.
+    /// The pet's bonus tier is level / 10: levels 0–9 are tier 0, and levels 30 and above keep
+    /// tier 3.
     /// </summary>
     public void AttachPet(Character pet, int petID, int petLv)
     {
         // A negative petLv yields a negative or zero tier; values from -9 to -1 still land in tier
         // 0, and lower values fall through to the default branch.
-        int buffLv = petLv / 10;
+        int buffLv = System.Math.Min(petLv / 10, 3);
         //宠物防御buffer
         if (petID == 0)
         {

@@ -101,6 +101,7 @@ public class GameLanucher : MonoBehaviour
 
 					new UITips (this.gameObject).show ("Error", file.error.Normalize());
 					Debug.LogError (file.error);
+					file.Dispose ();
 					
 				} else {
 

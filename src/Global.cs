@@ -53,7 +53,7 @@ public class Global {
 		if(UserInfo.isSSOIDNull())
 		{
 			string deviceID = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-			deviceID.Replace("-",string.Empty);
+			deviceID = deviceID.Replace("-",string.Empty);
 			return deviceID;
 		}
 		return UserInfo.getSSOID();
@@ -166,7 +166,7 @@ public class Global {
 	}
 
     public static int getTimestamp(){
-        System.TimeSpan cha = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1,8,0,0,System.DateTimeKind.Local));
+        System.TimeSpan cha = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1,0,0,0,System.DateTimeKind.Utc));
         return (int)cha.TotalSeconds;
     }
     

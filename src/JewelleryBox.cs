@@ -109,9 +109,11 @@ public class JewelleryBox : MonoBehaviour
 
 		if(_gears.Count>0)
 		{
-			 // The empty label is only hidden, never shown again, so a reload that empties the
-			 // list keeps it hidden.
 			 gameObject.transform.Find("Empty").gameObject.SetActive(false);
+		}
+		else
+		{
+			 gameObject.transform.Find("Empty").gameObject.SetActive(true);
 		}
 		
 		Transform t= gameObject.transform.Find ("Repo/Gears/View");

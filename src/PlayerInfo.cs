@@ -304,12 +304,11 @@ public class PlayerInfo : MonoBehaviour
 
     /// <summary>
     /// Grows the button to 1.16 scale in eight steps, shrinks from 1.15 to 1.03, then restores the
-    /// saved scale.
+    /// scale of 1 the steps are counted from.
     /// </summary>
     private IEnumerator ButtonFx(GameObject o)
     {
         var t = o.transform;
-        var s = t.localScale;
         for (int i = 1; i <= 8; i++)
         {
             float sc = 1 + 0.02f * i;
@@ -323,6 +322,6 @@ public class PlayerInfo : MonoBehaviour
             t.localScale = new Vector3(sc, sc, sc);
             yield return new WaitForSeconds(0.005f);
         }
-        t.localScale = s;
+        t.localScale = Vector3.one;
     }
 }

@@ -72,6 +72,9 @@ public class Stage {
         int idx = GetLoot();
         if (dropType[idx] > 0) {
             GearTemplate template = GearDao.GetGearTemplateByID(dropType[idx]);
+            if (template == null) {
+                return null;
+            }
             return template.ToGear();
         }
         return null;

@@ -157,13 +157,14 @@ public class Swordman
     public int GearUp(Gear g)
     {
         // The order matters. The new gear goes into the slot first and is then dropped from the
-        // backpack by Guid, and the previous code from that slot is decoded and put back into the
-        // backpack.
+        // backpack by Guid, and the previous code from that slot, if any, is decoded and put back
+        // into the backpack.
         string old = GetEquip(g.Postion);
-        Gear old_g = Gear.RecoverFromCode(old);
+        Gear old_g = string.IsNullOrEmpty(old) ? null : Gear.RecoverFromCode(old);
         PutEquip(g);
         RemoveGear(g);
-        Gears.Add(old_g);
+        if (old_g != null)
+            Gears.Add(old_g);
         return g.Guid;
     }
     public int GetNextBattle()
@@ -346,7 +347,7 @@ public class Swordman
         }
         else
         {
-            battleState[mapid] = 0;
+            battleState[mapid] = 1;
         }
     }
     public int GetBattleCount(int mapid)

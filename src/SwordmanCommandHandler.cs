@@ -128,11 +128,10 @@ public class SwordmanCommandHandler
                 }
             default:
                 {
-                    return string.Empty;
+                    break;
                 }
         }
-        // Only reached for command 0, because every other case returns; unknown commands fall to
-        // the default and return an empty string without logging.
+        // Reached for unknown commands and command 0; every other case returns.
         LoggerHelper.Log("Message Handler Error, Command Hasn't been handled. Command ID:" + commandID + " \n" + msg.ToJson());
         return string.Empty;
     }

@@ -29,8 +29,9 @@ public class SystemCommandHandler
      */
     private static string getInfo(JsonData msg)
     {
-        // Both "slist" and "t" are required, otherwise "error" is returned and nothing is updated.
-        if (!Global.JsonDataContainsKey(msg, new string[] { "slist", "t" }))
+        // "slist", "t", "v", "r", "acc", "a2" and "a456" are required, otherwise "error" is returned
+        // and nothing is updated.
+        if (!Global.JsonDataContainsKey(msg, new string[] { "slist", "t", "v", "r", "acc", "a2", "a456" }))
         {
             return "error";
         }
@@ -50,9 +51,9 @@ public class SystemCommandHandler
             ServerDao.initServer(rows.ToArray());
         }
 
-        // "h", "v", "r", "acc", "a2" and a three-element "a456" must all be present once the check
-        // above passes.
-        Global.hideKey = int.Parse(msg["h"].ToString());
+        // "a456" must hold three elements; without "h" the hide key keeps its value.
+        if (Global.JsonDataContainsKey(msg, "h"))
+            Global.hideKey = int.Parse(msg["h"].ToString());
         GameLanucher.GameVersion = int.Parse(msg["v"].ToString());
         GameLanucher.ResourceVersion = int.Parse(msg["r"].ToString());
 

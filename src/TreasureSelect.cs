@@ -128,14 +128,14 @@ public class TreasureSelect : MonoBehaviour {
     }
 
     private void updateTime() {
-        // This runs once a second; seconds borrow from minutes, and when minutes reach 0 they wrap
+        // This runs once a second; seconds borrow from minutes, and when minutes run out they wrap
         // to 59 to begin a new hourly cycle.
         if (second <= 0)
         {
             second = 59;
             minute--;
         }
-        if (minute <= 0) {
+        if (minute < 0) {
             minute = 59;
         }
         second--;
@@ -290,9 +290,8 @@ public class TreasureSelect : MonoBehaviour {
 
             _treasure.Find("Info/nextTitle").GetComponent<UILabel>().text = nt.lvName + "属性";
             _treasure.Find("Info/nextDetail").GetComponent<UILabel>().text = nextDetail;
-            // The bar divides total experience by the cumulative threshold of the next level, not
-            // by progress within the level: 6000 at level 3 gives 6000/9000.
-            pb.value = (float)StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) / (expArray[t.lv] * 1.00f);
+            // The bar shows progress within the level, as the labels do: 6000 at level 3 gives 2000/5000.
+            pb.value = (float)(StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) - expArray[t.lv - 1]) / ((expArray[t.lv] - expArray[t.lv - 1]) * 1.00f);
 			// The labels show progress within the level: at 6000, level 3 shows 2000/5000.
 			_treasure.Find("Name/all").GetComponent<UILabel>().text = "/"+(expArray[t.lv]-expArray[t.lv-1]);
             _treasure.Find("Name/current").GetComponent<UILabel>().text = "" + (StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) - expArray[t.lv - 1] );

@@ -81,7 +81,7 @@ public class UserCommand : CommandBase
         MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("u008");
         JsonData json = new JsonData();
         json["t"] = type;
-        json["now"] = System.DateTime.Now.Millisecond;
+        json["now"] = Global.getServerTimestamp();
         m.m = json.ToJson();
         return m;
 
@@ -134,7 +134,7 @@ public class UserCommand : CommandBase
      */
     public static MessageStructure changeTreasure(JsonData data){
     	MessageStructure m=CreateMessageStructureWithTokenAndNullMessage("u013");
-    	data["t1"]=System.DateTime.Now.Millisecond;
+    	data["t1"]=Global.getServerTimestamp();
     	m.m=data.ToJson();
     	return m;
     }

@@ -393,6 +393,10 @@ public class Xiulian : MonoBehaviour
             {
                 endSingle();
             }
+            else if (mode == 3)
+            {
+                endDouble();
+            }
             isMatched = false;
             matchedName = string.Empty;
             school = 1;

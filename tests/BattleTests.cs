@@ -149,6 +149,8 @@ public class BattleTests : IDisposable
         TelsavanSocket.SendMessageSilently(SwordmanCommand.GetPlayerInfo());
         w.RunUntil(() => Swordman.Instance.MapID == 2, 10);
         Assert.Equal("1", Swordman.Instance.Step);      // a stage past the step is no story progress
+        Swordman.Instance.AddBattleCount(2);
+        Assert.Equal(1, Swordman.Instance.GetBattleCount(2));
         Assert.Null(World.Find("UI Root/StoryMode(Clone)"));
 
         Swordman.Instance.Step = "6";

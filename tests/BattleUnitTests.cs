@@ -198,8 +198,10 @@ public class BattleUnitTests : IDisposable
         Assert.Equal(hp + 200, int.Parse(me.Hp));
 
         hp = int.Parse(me.Hp);
-        Assert.Equal(Attack.AttackType.Juming, me.MakeAttack().Type);
+        Attack juming = me.MakeAttack();
+        Assert.Equal(Attack.AttackType.Juming, juming.Type);
         Assert.Equal(hp - hp / 10, int.Parse(me.Hp));
+        Assert.NotNull(juming.Dot);
     }
 
     [Fact]

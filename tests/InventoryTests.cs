@@ -73,6 +73,11 @@ public class InventoryTests
             house.ChangePet(potion);
             Assert.Equal(2, pets.petExp[3]);
             Assert.Equal(TextResource.Instance.Text("pet.grow.notenough.resource"), Label(house, "SwordmanTips/Text"));
+
+            // from level 30 on a pet keeps the top tier's share: 30% of its stamina
+            Character hero = Character.InitEnemy(1, 1, "hero", 1, 0, 0, 100, 100, 100, 100, 10);
+            hero.AttachPet(Character.InitEnemy(1, 1, "pet", 1, 0, 0, 100, 1000, 1000, 1000, 10), 1, 45);
+            Assert.Equal("400", hero.Stamina);
         }
     }
 
@@ -113,6 +118,12 @@ public class InventoryTests
             TelsavanSocket.SendMessageSilently(SwordmanCommand.GetPlayerInfo());
             w.RunUntil(() => Swordman.Instance.Pets.petEquips[0] != null, 10);
             Assert.Equal(second.Guid, Gear.RecoverFromCode(Swordman.Instance.Pets.petEquips[0]).Guid);
+
+            // the hero's own empty ring slot takes the ring and gives nothing back to the bag
+            Assert.Equal(string.Empty, Swordman.Instance.GetEquip(first.Postion));
+            Swordman.Instance.GearUp(first);
+            Assert.Equal(first.ToCode(), Swordman.Instance.GetEquip(first.Postion));
+            Assert.DoesNotContain(Swordman.Instance.Gears, g => g.Guid == first.Guid || g.GearID == 0);
         }
     }
 

@@ -147,6 +147,13 @@ public class LoginTests
             idleFor301();
             Assert.True(Root == launcher || Application.loadedLevelName == "Welcome");
             w.RunUntil(() => Application.loadedLevelName == "Welcome");
+
+            // a clock moved back reloads the launcher once, and the mark follows the clock
+            mark.SetValue(guard, Global.getTimestamp() + 60);
+            typeof(ApplicationInit).GetMethod("IdleGuard", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(guard, null);
+            w.Tick();
+            Assert.Equal("GameLanucher", Application.loadedLevelName);
+            Assert.InRange((int)mark.GetValue(guard), Global.getTimestamp() - 1, Global.getTimestamp());
         }
     }
 }

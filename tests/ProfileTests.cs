@@ -136,6 +136,12 @@ public class ProfileTests
             int fix = Global.TIME_FIX;
             try
             {
+                // half a minute before the hour is up the countdown shows under a minute
+                Global.TIME_FIX -= 3570;
+                bowl.ChangeTreasure(World.Find(Slot + "4"));
+                w.RunUntil(() => World.Text(Bowl + "/Treasure/Time/TimeLeft").StartsWith("0:"), 3);
+                Global.TIME_FIX = fix;
+
                 // two hours on: 20 power an hour (level 1 ring), doubled for 50 cash
                 Global.TIME_FIX -= 2 * 3600;
                 bowl.showGetPower();

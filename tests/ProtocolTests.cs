@@ -46,6 +46,12 @@ public class ProtocolTests
             Assert.Null(code);
             Assert.Equal(16, UserInfo.getRc4Code().Length);
             Assert.False(string.IsNullOrEmpty(UserInfo.getToken()));
+
+            // without the optional hide key the rest of the reply is still stored
+            JsonData info = JsonMapper.ToObject("{\"slist\":\"[]\",\"t\":" + Global.getServerTimestamp() + ",\"v\":1,\"r\":1,\"acc\":\"a\",\"a2\":7,\"a456\":[1,2,3]}");
+            Assert.NotEqual("error", SystemCommandHandler.runTask(1, info));
+            Assert.Equal(7, ConfigDao.getIntValue("a2"));
+            Assert.Equal(3, ConfigDao.getIntValue("a6"));
         }
     }
 
@@ -134,6 +140,8 @@ public class ProtocolTests
         Assert.Equal("5", (string)JsonMapper.ToObject(receipt.m)["tid"]);
         Assert.Equal("tok", SangoExCommands.GetPlayerInfo().t);
         Assert.StartsWith("u001{", UserCommand.MailInfo().toCommand());
+        Assert.InRange((int)JsonMapper.ToObject(UserCommand.alchemyUseCash(1).m)["now"], Global.getServerTimestamp() - 1, Global.getServerTimestamp());
+        Assert.InRange((int)JsonMapper.ToObject(UserCommand.changeTreasure(new JsonData()).m)["t1"], Global.getServerTimestamp() - 1, Global.getServerTimestamp());
         UserInfo.token = UserInfo.rc4 = null;
     }
 
