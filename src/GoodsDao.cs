@@ -6,6 +6,7 @@ using LitJson;
 public class GoodsDao 
 {
     static Dictionary<int, Goods> cache = new Dictionary<int, Goods>();
+    static System.Random random = new System.Random();
 
     public static void AddEncodedRecord(Goods g)
     {
@@ -113,13 +114,14 @@ public class GoodsDao
         if (store == 1)
         {
             dbHelper.Excute(query);
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < 6 && goods.Count > 0; ++i)
             {
-                int index = new System.Random().Next(goods.Count);
+                int index = random.Next(goods.Count);
                 Goods selected = goods[index];
                 int baseId = selected.id;
                 if (goodsId.Contains(baseId) || learnedSkillsId.Contains(baseId) || (baseId == 999 && petBought))
                 {
+                    goods.RemoveAt(index);
                     --i;
                     continue;
                 }
@@ -139,7 +141,7 @@ public class GoodsDao
         {
             int buyedTimes = getBuyedCount(store);
             int discount = 90 - buyedTimes * 5;
-            int discountId = new System.Random().Next(6);
+            int discountId = random.Next(6);
             Goods mustGoods = null;
             if (buyedTimes == 6)
                 mustGoods = getMustGoods(209, store);
@@ -151,13 +153,13 @@ public class GoodsDao
             {
                 rates[i] = goods[i].proportion;
             }
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < 6 && Array.Exists(rates, r => r > 0); ++i)
             {
                 int curDiscount = 100;
                 int index = getRandomId(rates);
                 Goods selected = goods[index];
                 int baseId = selected.id;
-                if (i == discountId && mustGoods != null && !goodsId.Contains(mustGoods.id))
+                if (i == discountId && mustGoods != null && !goodsId.Contains(mustGoods.id) && !learnedSkillsId.Contains(mustGoods.id))
                 {
                     selected = mustGoods;
                     baseId = mustGoods.id;
@@ -170,6 +172,7 @@ public class GoodsDao
                 }    
                 if (goodsId.Contains(baseId) || learnedSkillsId.Contains(baseId) || (baseId == 998 && gpetBought) || (baseId == 997 && monBought))
                 {
+                    rates[index] = 0;
                     --i;
                     continue;
                 }
@@ -345,12 +348,12 @@ public class GoodsDao
 
     public static int getRandomId(int[] rates)
     {
-        int count = 1;
+        int count = 0;
         foreach (int rate in rates)
         {
             count += rate;
         }
-        int ran = new System.Random().Next(count) + 1;
+        int ran = random.Next(count);
         for (int i = 0; i < rates.Length; ++i)
         {
             if (ran < rates[i])

@@ -43,13 +43,21 @@ public class MailDao
     {
         DBHelper dbHelper = DBManager.getDBHelper();
         Mono.Data.Sqlite.SqliteDataReader reader = dbHelper.ExecuteQuery("select count(*) from mail where FROM_UID = '" + Swordman.Instance.Uid + "#" + Global.LAST_SERVER + "'");
-        if (reader.Read())
+        try
         {
-            return reader.GetInt32(0);
+            if (reader.Read())
+            {
+                return reader.GetInt32(0);
+            }
+            else
+            {
+                return 0;
+            }
         }
-        else
+        finally
         {
-            return 0;
+            reader.Dispose();
+            dbHelper.Finish();
         }
     }
 
@@ -154,6 +162,7 @@ public class MailDao
         {
             list.Add(reader.GetString(0));
         }
+        reader.Dispose();
         dbHelper.Finish();
 
         return list;
@@ -168,6 +177,7 @@ public class MailDao
         {
             list.Add(reader.GetString(0));
         }
+        reader.Dispose();
         dbHelper.Finish();
 
         return list;

@@ -60,6 +60,8 @@ public class MeridiansDao
         }
         finally
         {
+            if (reader != null)
+                reader.Close();
             dbHelper.Finish();
         }
 

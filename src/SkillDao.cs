@@ -15,7 +15,7 @@ public class SkillDao
 								s.DisplayOrder = i;
 								s.id = skillIDs [i];
 						} else {
-								s = LoadSkill (skillIDs [i]);
+								s = LoadSkill (skillIDs [i]) ?? new Skill ();
 								s.DisplayOrder = i;
 						}
 
@@ -89,8 +89,11 @@ public class SkillDao
 		Skill ret = null;
 		if (sqlResult != null && sqlResult.Read()) {
 						ret = LitJson.JsonMapper.ToObject<Skill> (RC4.decode (sqlResult.GetString (0), UpdateHandler.GCK));
-						if (ret.id != id)
+						if (ret.id != id) {
+								sqlResult.Close ();
+								dbHelper.Finish ();
 								return null;
+						}
 						CacheUp (ret);
 						sqlResult.Close ();
 				}

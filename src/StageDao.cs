@@ -27,8 +27,11 @@ public class StageDao
 		Stage ret = null;
 		if (sqlResult!= null && sqlResult.Read ()) {
 						ret = LitJson.JsonMapper.ToObject<Stage> (RC4.decode (sqlResult.GetString (0), UpdateHandler.GCK));
-						if(ret.cid != stageID)
+						if(ret.cid != stageID) {
+							sqlResult.Close ();
+							dbHelper.Finish ();
 							return null;
+						}
 						cache.Add(ret.cid, ret);
 						sqlResult.Close ();
 				}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -79,7 +80,21 @@ public class ShopTests
             Assert.Equal("刷新商品需要50宝玉，宝玉不足。", World.Text(ShopPath + "/UITips/Content"));
             Confirm(w, ShopPath + "/UITips");
             Assert.Equal("40", Swordman.Instance.Cash);
+
+            // pools of fewer than six distinct goods are stocked whole
+            World.Import("goods", "[" + GoodsJson(100, 43, 1) + "," + GoodsJson(101, 44, 1) + "," + GoodsJson(102, 44, 1) + "," + GoodsJson(200, 54, 2) + "]");
+            foreach (int store in new[] { 1, 2 })
+            {
+                Task<List<int>> stock = Task.Run(() => GoodsDao.updateSellingGoods(store));
+                Assert.True(stock.Wait(10000));
+                Assert.Equal(store == 1 ? 2 : 1, stock.Result.Count);
+            }
         }
+    }
+
+    static string GoodsJson(int lid, int id, int store)
+    {
+        return "{\"lid\":" + lid + ",\"id\":" + id + ",\"store\":" + store + ",\"school\":0,\"lv\":0,\"proportion\":5,\"number\":1,\"token\":3,\"price\":300,\"dropType\":[],\"dropRate\":[],\"trigger\":0,\"icon\":" + id + "}";
     }
 
     [Fact]
