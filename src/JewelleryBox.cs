@@ -107,14 +107,7 @@ public class JewelleryBox : MonoBehaviour
 			}
 		}
 
-		if(_gears.Count>0)
-		{
-			 gameObject.transform.Find("Empty").gameObject.SetActive(false);
-		}
-		else
-		{
-			 gameObject.transform.Find("Empty").gameObject.SetActive(true);
-		}
+		gameObject.transform.Find("Empty").gameObject.SetActive(_gears.Count == 0);
 		
 		Transform t= gameObject.transform.Find ("Repo/Gears/View");
 		if(t!=null){

@@ -129,12 +129,13 @@ public class LoginTests
             ApplicationInit guard = GameObject.Find("ApplicationInit").GetComponent<ApplicationInit>();
             guard.CancelInvoke("IdleGuard");
             FieldInfo mark = typeof(ApplicationInit).GetField("_lastIdleGuardTime", BindingFlags.NonPublic | BindingFlags.Instance);
-            Action idleFor301 = () =>
+            Action<int> checkWithMarkAt = time =>
             {
-                mark.SetValue(guard, Global.getTimestamp() - 301);
+                mark.SetValue(guard, time);
                 typeof(ApplicationInit).GetMethod("IdleGuard", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(guard, null);
                 w.Tick();
             };
+            Action idleFor301 = () => checkWithMarkAt(Global.getTimestamp() - 301);
 
             idleFor301();
             Assert.Equal("Welcome", Application.loadedLevelName);
@@ -149,9 +150,7 @@ public class LoginTests
             w.RunUntil(() => Application.loadedLevelName == "Welcome");
 
             // a clock moved back reloads the launcher once, and the mark follows the clock
-            mark.SetValue(guard, Global.getTimestamp() + 60);
-            typeof(ApplicationInit).GetMethod("IdleGuard", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(guard, null);
-            w.Tick();
+            checkWithMarkAt(Global.getTimestamp() + 60);
             Assert.Equal("GameLanucher", Application.loadedLevelName);
             Assert.InRange((int)mark.GetValue(guard), Global.getTimestamp() - 1, Global.getTimestamp());
         }
