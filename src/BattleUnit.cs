@@ -29,7 +29,7 @@ public class BattleUnit : MonoBehaviour
 {
 	public enum UnitState { Normal, EmptyUnit, Dead }
 
-	/// <summary>Percent chance to counter when hit; a field so tests can make it certain.</summary>
+	/// <summary>Percent chance to counter when hit.</summary>
 	public static int FanjiChance = 10;
 	public const int FanjiRate = 60;
 	public const int DefaultRound = 2;
