@@ -112,7 +112,7 @@ public class GearRepo : MonoBehaviour
 		
 		if(action.StartsWith("AutoSale_")){
 			// The class index comes from the button name, e.g. AutoSale_3 gives 3.
-			int n= StringUtils.GetIntValue(action.Replace("AutoSale_",string.Empty).ToString());
+			int n= StringUtils.GetIntValue(action.Replace("AutoSale_",string.Empty));
 			UISprite sprite=gameObject.transform.Find ("BatchSell/BattleConfig/Config/AutoSale_"+n+"/Sprite").GetComponent<UISprite>();
 			if(sprite.spriteName.Equals("unchecked")){
 				sprite.spriteName="checked";

@@ -35,7 +35,7 @@ public class Stage {
 
         for (int i = 0; i < total; i++) {
             // Enemies are drawn with replacement, so one template can appear several times.
-            int idx = UnityEngine.Random.Range(0, (int)stageEnemyTemplate.Count);
+            int idx = UnityEngine.Random.Range(0, stageEnemyTemplate.Count);
             
             StageEnemy stageEnemy = stageEnemyTemplate[idx];
             enemy.Add(stageEnemy.ToCharacter());

@@ -5,7 +5,7 @@ public class SwordmanStory : MonoBehaviour
 	public static SwordmanStory CallStoryScene (GameObject parent) {
 		// Attaches the StoryMode prefab under the NGUI root of parent, so it overlays the current
 		// view.
-		GameObject sw = (GameObject)UILoader.load ("Prefab/StoryMode", NGUITools.GetRoot (parent));
+		GameObject sw = UILoader.load ("Prefab/StoryMode", NGUITools.GetRoot (parent));
 		SwordmanStory ins = sw.GetComponent<SwordmanStory> ();
 		ins.Load ();
 		return ins;

@@ -291,7 +291,7 @@ public class TreasureSelect : MonoBehaviour {
             _treasure.Find("Info/nextTitle").GetComponent<UILabel>().text = nt.lvName + "属性";
             _treasure.Find("Info/nextDetail").GetComponent<UILabel>().text = nextDetail;
             // The bar shows progress within the level, as the labels do: 6000 at level 3 gives 2000/5000.
-            pb.value = (float)(StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) - expArray[t.lv - 1]) / ((expArray[t.lv] - expArray[t.lv - 1]) * 1.00f);
+            pb.value = (StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) - expArray[t.lv - 1]) / ((expArray[t.lv] - expArray[t.lv - 1]) * 1.00f);
 			// The labels show progress within the level: at 6000, level 3 shows 2000/5000.
 			_treasure.Find("Name/all").GetComponent<UILabel>().text = "/"+(expArray[t.lv]-expArray[t.lv-1]);
             _treasure.Find("Name/current").GetComponent<UILabel>().text = "" + (StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id].ToString()) - expArray[t.lv - 1] );
