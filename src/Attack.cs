@@ -131,8 +131,7 @@ public class Attack {
 			att.Damage=att.GetDamage(1.7f);
 			// Reads Damage after it was raised to 1.7x. Example: base 100 becomes 170, so each
 			// tick deals 34 over 2 rounds.
-			Dot d8 = Dot.MakeDot(Dot.DotType.Normal,Mathf.RoundToInt(0.2f*att.Damage),2,sk.name);
-			att.Dot=d8;
+			att.Dot=Dot.MakeDot(Dot.DotType.Normal,Mathf.RoundToInt(0.2f*att.Damage),2,sk.name);
 			break;
 		case 9:
 			att.Type=AttackType.SelfMagic;
@@ -211,8 +210,7 @@ public class Attack {
 			break;
 		case 31:
 			// Damage stays at the base roll here. Each of the 3 ticks deals a fifth of that roll.
-			Dot d31 = Dot.MakeDot(Dot.DotType.Normal,att.GetDamage(0.2f),3,sk.name);
-			att.Dot=d31;
+			att.Dot=Dot.MakeDot(Dot.DotType.Normal,att.GetDamage(0.2f),3,sk.name);
 			Buffer b31 = new Buffer();
 			b31.ExtDef=-30;
 			att.Buffer=b31;
@@ -226,8 +224,7 @@ public class Attack {
 			break;
 		case 33:
 			att.Damage=att.GetDamage(1.5f);
-			Dot d33 = Dot.MakeDot(Dot.DotType.Xuanyun,100,1,sk.name);
-			att.Dot=d33;
+			att.Dot=Dot.MakeDot(Dot.DotType.Xuanyun,100,1,sk.name);
 			break;
 			
 		case 34:
@@ -257,8 +254,7 @@ public class Attack {
 			att.Type=AttackType.Juming;
 			att.Damage=att.GetDamage(3f);
 			// Scales by 0.9 to 1.1 of the hp field, not of Damage.
-			Dot d38 = Dot.MakeDot(Dot.DotType.Normal,Mathf.RoundToInt(Random.Range(0.9f,1.1f)*att.hp),1,sk.name);
-			att.Dot=d38;
+			att.Dot=Dot.MakeDot(Dot.DotType.Normal,Mathf.RoundToInt(Random.Range(0.9f,1.1f)*att.hp),1,sk.name);
 			break;
 		// Unknown ids keep the plain single-target defaults set above and only log.
 		default:

@@ -38,7 +38,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         int loginStatus = api.IsOnLine();
         if (loginStatus != 0)
         {
-            GotyeUser loginUser = api.GetLoginUser();
+            api.GetLoginUser();
         }
         else {
             loginChatServer();
@@ -98,7 +98,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         }
         else
         {
-            GotyeStatusCode gotyeStatus = api.EnterRoom(room);
+            api.EnterRoom(room);
         }
 
         List<GotyeMessage> chatList = api.GetMessageList(room, true);
@@ -495,7 +495,6 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
             return;
         }
         List<int> roster = new List<int>();
-        int sumhp = 0;
         if (targetIsEnemy)
         {
             for (int i = 0; i < _Enemys.Count; i++)
@@ -784,7 +783,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         }
         else {
             Debug.Log("gotype Api 登陆失败");
-            gotye.GotyeStatusCode c = gotye.GotyeAPI.GetInstance().Login(Global.LAST_SERVER + "-" + Swordman.Instance.Uid, null);
+            gotye.GotyeAPI.GetInstance().Login(Global.LAST_SERVER + "-" + Swordman.Instance.Uid, null);
         }
     }
     private void ChangeUserChatName()
@@ -795,7 +794,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         {
             user.Info = "VIP" + Swordman.Instance.GetVIP();
         }
-        GotyeStatusCode code = gotye.GotyeAPI.GetInstance().ReqModifyUserInfo(user, null);
+        gotye.GotyeAPI.GetInstance().ReqModifyUserInfo(user, null);
     }
     private void showInListView(List<GotyeMessage> messageList)
     {

@@ -931,8 +931,7 @@ public class Character
     {
         // Base hit is 95%, and each 100 points of hit adds one percentage point, so the result can
         // exceed 1.
-        float hitRate = 0.95f + 1f * StringUtils.GetIntValue(hit) / 10000f;
-        return hitRate;
+        return 0.95f + 1f * StringUtils.GetIntValue(hit) / 10000f;
     }
     public float GetPvpRate()
     {

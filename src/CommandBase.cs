@@ -2,8 +2,7 @@ public class CommandBase
 {
     internal static MessageStructure CreateMessageStructure()
     {
-        MessageStructure command = new MessageStructure();
-        return command;
+        return new MessageStructure();
     }
 
     internal static MessageStructure CreateMessageStructureWithToken()

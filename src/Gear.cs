@@ -599,7 +599,6 @@ public class Gear{
 	/// 10 + 40 = 130.
 	/// </summary>
 	public int Value(){
-		int val=((int)GearClass + 1 )*((int)GearClass +1)* Gearlv +40;
-		return val;
+		return ((int)GearClass + 1 )*((int)GearClass +1)* Gearlv +40;
 	}
 }

@@ -45,27 +45,20 @@ public class GearTemplate{
 		if(type < 16){
 			return type;
 		}
-		int seek;
 		switch (type){
 		case 16:
-			seek = UnityEngine.Random.Range(1,6);
-			return seek;
+			return UnityEngine.Random.Range(1,6);
 		case 17:
-			seek = UnityEngine.Random.Range(6,11);
-			return seek;
+			return UnityEngine.Random.Range(6,11);
 		case 18:
-			seek = UnityEngine.Random.Range(11,16);
-			return seek;
+			return UnityEngine.Random.Range(11,16);
 			
 		case 23:
-			seek = UnityEngine.Random.Range(1,5);
-			return seek;
+			return UnityEngine.Random.Range(1,5);
 		case 24:
-			seek = UnityEngine.Random.Range(6,10);
-			return seek;
+			return UnityEngine.Random.Range(6,10);
 		case 25:
-			seek = UnityEngine.Random.Range(11,15);
-			return seek;
+			return UnityEngine.Random.Range(11,15);
 			
 		case 26:
 			return ChooseType(UnityEngine.Random.Range(23,26));

@@ -179,8 +179,7 @@ public class Global {
     
     public static System.DateTime getDateTime(int time){
         System.DateTime dtStart = new System.DateTime(1970, 1, 1,0,0,0,0,System.DateTimeKind.Local);
-        System.DateTime tempTime = dtStart.AddSeconds(time).ToLocalTime();
-        return tempTime;
+        return dtStart.AddSeconds(time).ToLocalTime();
     }
     
     /// <summary>

@@ -311,9 +311,7 @@ public class GoodsDao
         {
             while (reader != null && reader.Read())
             {
-                Goods re = null;
-                re = LitJson.JsonMapper.ToObject<Goods>(RC4.decode(reader.GetString(0), "YOUR_GAME_DATA_KEY"));
-                list.Add(re);
+                list.Add(LitJson.JsonMapper.ToObject<Goods>(RC4.decode(reader.GetString(0), "YOUR_GAME_DATA_KEY")));
             }
             reader.Close();
         }

@@ -41,8 +41,7 @@ public class JewelleryBox : MonoBehaviour
 	/// </summary>
 	public static JewelleryBox CallEmptyJewelleryBox(GameObject parent){
 		GameObject o= UILoader.load("Prefab/Jewellerybox",NGUITools.GetRoot(parent));
-		JewelleryBox g=o.GetComponent<JewelleryBox> ();        
-		return  g;
+		return o.GetComponent<JewelleryBox> ();
 	}
 
 	public static JewelleryBox CallPotionBox(GameObject parent){

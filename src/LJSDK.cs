@@ -249,8 +249,7 @@ public class LJSDK : MonoBehaviour {
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                String value = jo.Call<String>("getChannelLabel");
-                return value;
+                return jo.Call<String>("getChannelLabel");
             }
         }
     }

@@ -22,7 +22,7 @@ public class MeridiansDao
 
     public static void AddEncodedRecord(int id, string content)
     {
-        Meridians m = LitJson.JsonMapper.ToObject<Meridians>(content);
+        LitJson.JsonMapper.ToObject<Meridians>(content);
         DBHelper dbHelper = DBManager.getDBHelper();
         string query = "insert into Meridian (ID, Content) values  (" + id + ", '" + RC4.encode(content, "YOUR_GAME_DATA_KEY") + "')";
         dbHelper.Excute(query);

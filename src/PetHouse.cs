@@ -172,7 +172,6 @@ public class PetHouse : MonoBehaviour
             currentPet.gameObject.SetActive(false);
         }
         string name = o.name;
-        int p = Swordman.Instance.Pets.p;
         if (name.Equals("pos1"))
         {
             GameObject go = UILoader.load("Prefab/PetGearSelector", this.gameObject);

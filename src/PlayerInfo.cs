@@ -22,8 +22,7 @@ public class PlayerInfo : MonoBehaviour
     public static PlayerInfo CallPlayerInfo(GameObject parent)
     {
         GameObject go = UILoader.load("Prefab/PlayerInfo", NGUITools.GetRoot(parent));
-        PlayerInfo pi = go.GetComponent<PlayerInfo>();
-        return pi;
+        return go.GetComponent<PlayerInfo>();
     }
 
     void LoadVipDetails()
@@ -231,11 +230,11 @@ public class PlayerInfo : MonoBehaviour
 
         if (Swordman.Instance.GetCash() < 50)
         {
-            SwordmanTips tips = SwordmanTips.ShowTips(this.gameObject, TextResource.Instance.FormatedText("generic.not.have.enough.cash", "改名", "50"), SwordmanTips.Style.TwoButton, new Callback(ChangeNameCancelled), new Callback(this.CallPayment));
+            SwordmanTips.ShowTips(this.gameObject, TextResource.Instance.FormatedText("generic.not.have.enough.cash", "改名", "50"), SwordmanTips.Style.TwoButton, new Callback(ChangeNameCancelled), new Callback(this.CallPayment));
         }
         else
         {
-            SwordmanTips tips = SwordmanTips.ShowTips(this.gameObject, "改名需要花费50宝玉，确定修改？", SwordmanTips.Style.TwoButton, new Callback(ChangeNameCancelled), new Callback(ChangeNameComfirmed));
+            SwordmanTips.ShowTips(this.gameObject, "改名需要花费50宝玉，确定修改？", SwordmanTips.Style.TwoButton, new Callback(ChangeNameCancelled), new Callback(ChangeNameComfirmed));
         }
     }
 

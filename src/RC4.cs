@@ -96,9 +96,7 @@ public class RC4 {
     {
         byte[] input = hexStringToByte(code);
 
-        String decodeString = Encoding.UTF8.GetString(RC4Base(input, key));
-
-        return decodeString;
+        return Encoding.UTF8.GetString(RC4Base(input, key));
     }
 
     //十六进制编码
@@ -106,9 +104,7 @@ public class RC4 {
     {
         byte[] input_bytes = Encoding.UTF8.GetBytes(input);
 
-        String encodeString = toHexString(RC4Base(input_bytes, key));
-
-        return encodeString;
+        return toHexString(RC4Base(input_bytes, key));
     }
 
     //base64解密
@@ -128,9 +124,7 @@ public class RC4 {
     {
         byte[] input_bytes = Encoding.UTF8.GetBytes(input);
 
-        String encodeString = Convert.ToBase64String(RC4Base(input_bytes, key));
-
-        return encodeString;
+        return Convert.ToBase64String(RC4Base(input_bytes, key));
     }
 
     //base64解密
@@ -138,8 +132,6 @@ public class RC4 {
     {
         byte[] input = Convert.FromBase64String(code);
 
-        String decodeString = Encoding.UTF8.GetString(RC4Base(input, key));
-
-        return decodeString;
+        return Encoding.UTF8.GetString(RC4Base(input, key));
     }
 }

@@ -90,7 +90,7 @@ public class RoadList : MonoBehaviour {
 			bool go1 = isFull(ro);
 			
 			UILabel stLabel = road.transform.Find("Status").GetComponent<UILabel>();
-			UIButton _getButton = road.transform.GetComponent<UIButton>();
+			road.transform.GetComponent<UIButton>();
 			TweenAlpha tweenA = road.transform.Find("Status").GetComponent<TweenAlpha>();
 			
 			if(go1){
@@ -194,7 +194,7 @@ public class RoadList : MonoBehaviour {
 			bool go1 = isFull(ro);
 			
 			UILabel stLabel = go.transform.Find("Status").GetComponent<UILabel>();
-			UIButton _getButton = go.transform.GetComponent<UIButton>();
+			go.transform.GetComponent<UIButton>();
 			TweenAlpha tweenA = go.transform.Find("Status").GetComponent<TweenAlpha>();
 			if(go1){
 				stLabel.text = "可领取";

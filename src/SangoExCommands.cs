@@ -35,8 +35,7 @@ public class SangoExCommands : CommandBase
 
     public static MessageStructure CostHealPotion()
     {
-        MessageStructure cmd = CreateMessageStructureWithTokenAndNullMessage("x029");
-        return cmd;
+        return CreateMessageStructureWithTokenAndNullMessage("x029");
     }
 
     public static MessageStructure Fight(int type, int stage)

@@ -122,9 +122,7 @@ public class SkillList
     public int[] GetSkillsByGroup(int group)
     {
         String skillConfig = SkillConfig[group];
-        int[] config;
-        config = StringUtils.StringToIntArray(skillConfig);
-        return config;
+        return StringUtils.StringToIntArray(skillConfig);
     }
 
     /// <summary>

@@ -15,8 +15,7 @@ public class StageEnemy{
 	public int arm;
 	public int stamina;
 	public Character ToFixedCharacter(){
-		Character c =Character.InitEnemy(0,lv,name,avatorID,0,0,maxhp,def,maxatk,stamina,speed);
-		return c;
+		return Character.InitEnemy(0,lv,name,avatorID,0,0,maxhp,def,maxatk,stamina,speed);
 	}
 	
 	/// <summary>
@@ -24,7 +23,6 @@ public class StageEnemy{
 	/// max, the min is returned. ToFixedCharacter uses the maxima.
 	/// </summary>
 	public Character ToCharacter(){
-		Character c =Character.InitEnemy(0,lv,name,avatorID,0,0,UnityEngine.Random.Range(hp,maxhp),def,UnityEngine.Random.Range(atk,maxatk),stamina,speed);
-		return c;
+		return Character.InitEnemy(0,lv,name,avatorID,0,0,UnityEngine.Random.Range(hp,maxhp),def,UnityEngine.Random.Range(atk,maxatk),stamina,speed);
 	}
 }

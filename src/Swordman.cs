@@ -714,7 +714,6 @@ public class Swordman
         {
             return 0;
         }
-        int val = 0;
         for (int i = 0; i < treasure["ability"].Count; i++)
         {
             if (StringUtils.GetIntValue(treasure["ability"][i][0].ToString()) == id)
@@ -723,7 +722,7 @@ public class Swordman
             }
         }
 
-        return val;
+        return 0;
     }
 
 

@@ -67,8 +67,7 @@ public class SwordmanCommand : CommandBase
     }
     
     public static MessageStructure GetPvpTop20() {
-        MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w031");
-        return m;
+        return CreateMessageStructureWithTokenAndNullMessage("w031");
     }
     public static MessageStructure CostSomething(int type, int cos) 
     {
@@ -82,8 +81,7 @@ public class SwordmanCommand : CommandBase
     
     public static MessageStructure BuyPvpCoin() 
     {
-        MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w091");
-        return m;
+        return CreateMessageStructureWithTokenAndNullMessage("w091");
     }
 
     public static MessageStructure GetPvpState(PvpState p) {
@@ -102,16 +100,14 @@ public class SwordmanCommand : CommandBase
         return m;
     }
     public static MessageStructure BuyRepoPostion() {
-    	MessageStructure m=CreateMessageStructureWithTokenAndNullMessage("w009");
-    	return m;
+    	return CreateMessageStructureWithTokenAndNullMessage("w009");
     }
     
     /*
      * 购买虎牢关奖励领取次数
      * */
     public static MessageStructure BuyBossCoin() {
-        MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w007");
-        return m;
+        return CreateMessageStructureWithTokenAndNullMessage("w007");
     }
     /**
      * 出售装备
@@ -173,14 +169,12 @@ public class SwordmanCommand : CommandBase
     }
     public static MessageStructure GetGearsInfo()
     {
-        MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w011");
-        return m;
+        return CreateMessageStructureWithTokenAndNullMessage("w011");
     }
 
     public static MessageStructure GetEquipmentInfo()
     {
-        MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w012");
-        return m;
+        return CreateMessageStructureWithTokenAndNullMessage("w012");
     }
     public static MessageStructure SaveSkillConfig(string config) {
         MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("w022");

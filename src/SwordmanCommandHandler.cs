@@ -137,8 +137,7 @@ public class SwordmanCommandHandler
     }
     static string GetPvpTop20(JsonData msg)
     {
-        string result = msg["r"].ToJson(); 
-        return result;
+        return msg["r"].ToJson();
     }
     static string UploadPvpBattleInfo(JsonData msg)
     { 
@@ -179,7 +178,6 @@ public class SwordmanCommandHandler
     static string GetPvpState(JsonData msg)
     {
         TelsavanJson result = new TelsavanJson(msg);
-        int r = result.GetIntValue("r");
         string p = result.GetTelsavanJson("p").ToJsonString();
         PvpState[] pvpEnemys = LitJson.JsonMapper.ToObject<PvpState[]>(p);
         // Enemies are merged by uid; an entry whose uid is already held is dropped, so stale data
@@ -246,17 +244,13 @@ public class SwordmanCommandHandler
     {
         TelsavanJson result = new TelsavanJson(msg);
 
-        string r = result.GetStringValue("r");
-
-        return r;
+        return result.GetStringValue("r");
     }
     static string PlayerChangeName(JsonData msg)
     {
         TelsavanJson result = new TelsavanJson(msg);
 
-        string r = result.GetStringValue("r");
-
-        return r;
+        return result.GetStringValue("r");
     }
 
     static string OfflineBattleReward(JsonData msg)

@@ -401,7 +401,6 @@ public class TreasureSelect : MonoBehaviour {
 		// treasure data is requested instead.
 		if(oldT!=0){	
 			JsonData da=new JsonData();
-			int current=StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][oldT-1].ToString());
 			da["t"]=1;
 			da["i"]=oldT;
 			TelsavanSocket.SendMessageSilently(UserCommand.changeTreasure(da));
@@ -416,7 +415,7 @@ public class TreasureSelect : MonoBehaviour {
 	public void showGetPower() {
         if (StringUtils.GetIntValue(Swordman.Instance.treasure["treasureId"].ToString()) == 4 && currentTreasure == 4)
         {
-            bool isFull = getPowerHave();
+            getPowerHave();
             _getPower.Find("pCount").GetComponent<UILabel>().text = "" + count;
             _getPower.Find("fGet").GetComponent<UILabel>().text = "" + count;
             _getPower.Find("gGet").GetComponent<UILabel>().text = "" + (count * 2);
@@ -453,7 +452,6 @@ public class TreasureSelect : MonoBehaviour {
     /// Returns the value of the first ability with the given id, or 0 if there is none.
     /// </summary>
     private int getTreasureById(LitJson.JsonData ability, int id) {
-        int value = 0;
         for (int i = 0; i < ability.Count; i++)
         {
             if (StringUtils.GetIntValue(ability[i][0].ToString()) == id)
@@ -461,7 +459,7 @@ public class TreasureSelect : MonoBehaviour {
                 return StringUtils.GetIntValue(ability[i][1].ToString());
             }
         }
-        return value;
+        return 0;
     }
 	
 	public void medicineUp(){
@@ -478,7 +476,7 @@ public class TreasureSelect : MonoBehaviour {
 		int currentExp = StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id - 1].ToString());
         
         Swordman.Instance.treasure["treasureExp"][id - 1] = currentExp + 200;
-		Treasure t = TreasureDao.getTreasure (id, Global.BinarySearch (expArray, currentExp) + 1);
+		TreasureDao.getTreasure (id, Global.BinarySearch (expArray, currentExp) + 1);
 		
 		JsonData da=new JsonData();
 		da["t"]=2;
@@ -505,7 +503,7 @@ public class TreasureSelect : MonoBehaviour {
 		int currentExp = StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][id - 1].ToString());
         
         Swordman.Instance.treasure["treasureExp"][id - 1] = currentExp + 200;
-		Treasure t = TreasureDao.getTreasure (id, Global.BinarySearch (expArray, currentExp) + 1);
+		TreasureDao.getTreasure (id, Global.BinarySearch (expArray, currentExp) + 1);
 
 		JsonData da=new JsonData();
 		da["t"]=2;
@@ -555,7 +553,6 @@ public class TreasureSelect : MonoBehaviour {
 		da["t"]=3;
 		da["i"]=4;
 		da["gt"]=type;
-		int lv=Global.BinarySearch(expArray,StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][3].ToString()))+1;
 		
 		GameMaster.BorcastGameMaster(GameMaster.MasterResponse.RefreshDashBoard);
         TelsavanSocket.SendMessageSilently(UserCommand.changeTreasure(da));

@@ -126,8 +126,7 @@ public class UserCommand : CommandBase
      * 获取任务练气信息
      * */
     public static MessageStructure getTreasure(){
-    	MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("u012");
-    	return m;
+    	return CreateMessageStructureWithTokenAndNullMessage("u012");
     }
     /*
      * 修改任务修炼场次
