@@ -37,7 +37,7 @@ public class ApplicationInit : MonoBehaviour
         if (_instance == null)
         {
             SqliteInit.Init();
-            gotye.GotyeAPI.GetInstance().Init(ConfigDao.getStringValue("chatAppKey"), "com.dorrelio.swordman");
+            gotye.GotyeAPI.GetInstance().Init(ConfigDao.getStringValue("chatAppKey"), Global.PACKAGE_NAME);
             _instance = new GameObject("ApplicationInit");
             // This keeps the object alive across scene loads, including the launcher loads started
             // by IdleGuard.

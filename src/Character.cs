@@ -88,15 +88,15 @@ public class Character
         float[] soulGrow = null;
         switch (this.school)
         {
-            case 1:
+            case (int)Schools.Power:
                 grow = GameUtils.getInstance().PowerGrow;
                 soulGrow = GameUtils.getInstance().PowerSoulGrow;
                 break;
-            case 2:
+            case (int)Schools.Banlance:
                 grow = GameUtils.getInstance().BanlanceGrow;
                 soulGrow = GameUtils.getInstance().BanlanceSoulGrow;
                 break;
-            case 3:
+            case (int)Schools.Speed:
                 grow = GameUtils.getInstance().SpeedGrow;
                 soulGrow = GameUtils.getInstance().SpeedSoulGrow;
                 break;

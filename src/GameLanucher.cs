@@ -175,12 +175,12 @@ public class GameLanucher : MonoBehaviour
 
 	private void checkVersion(){
 		int version = PlayerPrefs.GetInt ("global.bundle.versionCode");
-		if (version != 3) {
+		if (version != Global.BUNDLE_VERSION_CODE) {
 			DBHelper dbHelper = DBManager.getDBHelper ();
 			dbHelper.clearTable("server");
 			dbHelper.Finish();
 			
-			PlayerPrefs.SetInt ("global.bundle.versionCode", 3);
+			PlayerPrefs.SetInt ("global.bundle.versionCode", Global.BUNDLE_VERSION_CODE);
 		}
 	}
 	
@@ -204,7 +204,7 @@ public class GameLanucher : MonoBehaviour
 	{
 		int cache_res_ver = ConfigDao.getIntValue ("resource_version");
 		
-		if (GameVersion > 1) {
+		if (GameVersion > Global.GAME_VERSION) {
 
 			new UITips ().hiddenButton (true).show ("版本升级", "游戏版本已经升级，请更新。", new EventDelegate.Callback (GotoUpdatePage));
 

@@ -23,7 +23,7 @@ public class ServerDao
 	
 	public static Server getServer(int id){
 		if (id == 0)
-			return getServerByIp ("203.0.113.10", 4103);
+			return getServerByIp (Global.DEFAULT_IP, Global.DEFAULT_PORT);
 		Server server = new Server ();
 		DBHelper dbHelper = DBManager.getDBHelper ();
 		SqliteDataReader sqlResult = dbHelper.ExecuteQuery ("select * from server where SERVER_ID = " + id);

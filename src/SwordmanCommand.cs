@@ -317,7 +317,7 @@ public class SwordmanCommand : CommandBase
         m.command = "i001";
         m.t = RSAUtil.encode(UserInfo.getSSOID());
         JsonData json = new JsonData();
-        json["clientChannel"] = 1;
+        json["clientChannel"] = Global.CLIENT_CHANNEL_ID;
         json["ssoChannelCode"] = 2;
         json["uc"] = Global.GetUC();
         json["os"] = SystemInfo.operatingSystem;
@@ -350,7 +350,7 @@ public class SwordmanCommand : CommandBase
         m.command = "i003";
         m.t = RSAUtil.encode((string)userinfo["channeluid"]);
         JsonData json = new JsonData();
-        json["clientChannel"] = 1;
+        json["clientChannel"] = Global.CLIENT_CHANNEL_ID;
         json["uc"] = Global.GetUC();
         json["os"] = SystemInfo.operatingSystem;
         json["model"] = SystemInfo.deviceModel + "@" + Screen.width + "*" + Screen.height;
