@@ -15,9 +15,9 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         _Enemys = new List<BattleUnit>();
 
         #region 读取活动参数
-        a4 = ConfigDao.getIntValue("a4");
-        a5 = ConfigDao.getIntValue("a5");
-        a6 = ConfigDao.getIntValue("a6");
+        eventLootRate = ConfigDao.getIntValue("a4");
+        eventGoldRate = ConfigDao.getIntValue("a5");
+        eventExpRate = ConfigDao.getIntValue("a6");
         #endregion
     }
     private void loginChatServer()
@@ -165,7 +165,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
     private IEnumerator Fight()
     {
         yield return new WaitForSeconds(0.5f);
-        bool att = true;
+        bool canShowStunt = true;
         while (true)
         {
             step++;
@@ -185,10 +185,10 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
                         continue;
                     }
 
-                    if (ally.name == "Player" && att && UnityEngine.Random.Range(1, 10) > 6 && at.SkillID > 0)
+                    if (ally.name == "Player" && canShowStunt && UnityEngine.Random.Range(1, 10) > 6 && at.SkillID > 0)
                     {
                         _Stunt = ShowSkillFx(at.SkillName).gameObject;
-                        att = false;
+                        canShowStunt = false;
                         yield return new WaitForSeconds(3.5f);
                     }
 
@@ -227,15 +227,15 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
 	/// </summary>
     private void CheckDeath()
     {
-        bool flag = false;
+        bool anyStanding = false;
         for (int i = 0; i < _Our.Count; i++)
         {
             BattleUnit ally = _Our[i];
             if (ally.State == BattleUnit.UnitState.Normal)
-                flag = true;
+                anyStanding = true;
         }
-        if(flag){
-            flag = false;
+        if(anyStanding){
+            anyStanding = false;
         }else{
             BattleEnd(false);
         }
@@ -243,9 +243,9 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
         {
             BattleUnit enemy = _Enemys[i];
             if (enemy.State == BattleUnit.UnitState.Normal)
-                flag = true;
+                anyStanding = true;
         }
-        if (!flag)
+        if (!anyStanding)
         {
             BattleEnd(true);
         }
@@ -281,10 +281,10 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
                 int point = _CurrentStage.exp;
                 int t306 = Swordman.Instance.getTreasureById(306);
                 int exAwards = point * t306/100;
-                int extragift = point * (a6 - 100) / 100;
+                int extragift = point * (eventExpRate - 100) / 100;
 
                 int gold = Mathf.RoundToInt(UnityEngine.Random.Range(0.9f, 1.1f) * _CurrentStage.gold);
-                int actGold = gold * (a5 - 100) / 100;
+                int actGold = gold * (eventGoldRate - 100) / 100;
                 int t300 = Swordman.Instance.getTreasureById(300);
                 int exAwardsGold = gold *t300 / 100;
 
@@ -367,7 +367,7 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
                         AddBattleLog("[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)loot.GearClass] + "]" + loot.GearName + "[-][000000],[" + Gear.GetMaterialScreemName(loot.Material) + Gear.GetPostionScreemName(loot.Postion) + "].[-]");
                     }
                 }
-                if (a4 > 100)
+                if (eventLootRate > 100)
                 {
                     AddBattleLog("[000000](活动期间装备掉落概率[ff0000]加倍[-])[-]");
                 }
@@ -427,22 +427,22 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
 
     private void PvpBattleEnd(bool isPlayerWin)
     {
-        int bo = 0;
+        int bonus = 0;
         if (isPlayerWin)
         {
-            bo = UnityEngine.Random.Range(5, 10);
-            TelsavanSocket.SendMessageSilently(SwordmanCommand.UploadPvpBattleInfo(_Elo, bo, 1));
+            bonus = UnityEngine.Random.Range(5, 10);
+            TelsavanSocket.SendMessageSilently(SwordmanCommand.UploadPvpBattleInfo(_Elo, bonus, 1));
         }
         else
         {
-            bo = UnityEngine.Random.Range(1, 5);
-            TelsavanSocket.SendMessageSilently(SwordmanCommand.UploadPvpBattleInfo(_Elo, bo, 0));
+            bonus = UnityEngine.Random.Range(1, 5);
+            TelsavanSocket.SendMessageSilently(SwordmanCommand.UploadPvpBattleInfo(_Elo, bonus, 0));
         }
         if (bFeature.Contains(BattleFieldFeature.PVPBattleField))
         {
             bFeature.Remove(BattleFieldFeature.PVPBattleField);
         }
-        AddBattleLog(BattleLogUtils.MakePvpResult(bo.ToString()));
+        AddBattleLog(BattleLogUtils.MakePvpResult(bonus.ToString()));
         SearchEnemy(15);
         Invoke("HiddenAllBattleUnit", 2);
     }
@@ -534,13 +534,13 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
 	
     private void ResetPlayerUnit()
     {
-        Character pretender = Swordman.Instance.GetCharacter();
+        Character player = Swordman.Instance.GetCharacter();
         if (bFeature.Contains(BattleFieldFeature.Struggle))
         {
-            pretender.Hp = (StringUtils.GetIntValue(pretender.Hp) * 105 / 100).ToString();
-            pretender.Maxhp = pretender.Hp;
+            player.Hp = (StringUtils.GetIntValue(player.Hp) * 105 / 100).ToString();
+            player.Maxhp = player.Hp;
         }
-        _Our[0].Reset(pretender);
+        _Our[0].Reset(player);
         _Our[0].gameObject.SetActive(true);
         sumSpeed += StringUtils.GetIntValue(_Our[0].Speed);
         _Our[0].State = BattleUnit.UnitState.Normal;
@@ -878,9 +878,9 @@ public class BattleField : GotyeMonoBehaviour, GotyeListener,LoginListener,UserL
     private GameObject _Stunt;
     public enum BattleFieldFeature { PVPBattleField, Struggle }
     private HashSet<BattleFieldFeature> bFeature = new HashSet<BattleFieldFeature>();
-    private int a4 = 100;
-    private int a5 = 100;
-    private int a6 = 100;
+    private int eventLootRate = 100;
+    private int eventGoldRate = 100;
+    private int eventExpRate = 100;
     private int _Elo = 0;
     bool isChat = false;
     GotyeRoom room;

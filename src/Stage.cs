@@ -44,9 +44,9 @@ public class Stage {
         return enemy;
     }
     
-    public Gear LootGear(float skip) {
-        // skip is the chance of rolling loot, from 0 to 1; above 1 always rolls.
-        if (UnityEngine.Random.Range(0f, 1f) > skip) {
+    public Gear LootGear(float chance) {
+        // chance is the chance of rolling loot, from 0 to 1; above 1 always rolls.
+        if (UnityEngine.Random.Range(0f, 1f) > chance) {
             return null;
         }
         
@@ -82,17 +82,17 @@ public class Stage {
 
 
     private int GetLoot() {
-        int[] sums = new int[dropRate.Length];
-        sums[0] = dropRate[0];
+        int[] weights = new int[dropRate.Length];
+        weights[0] = dropRate[0];
         int total = 0;
-        total += sums[0];
+        total += weights[0];
         int valueLuck = ConfigDao.getIntValue("a4");
         
         for (int i = 1; i < dropRate.Length; i++) {
             // Only entries after index 0 are scaled by config "a4" as a percent, so index 0 keeps
             // its base weight. Example: rates {50,30}, a4=200 gives weights {50,60}, total 110.
-            sums[i] = dropRate[i] * valueLuck / 100;
-            total += sums[i];
+            weights[i] = dropRate[i] * valueLuck / 100;
+            total += weights[i];
         }
 
         // Range with ints excludes the upper bound, so rd runs from 0 to total-1; total 0 makes rd
@@ -101,8 +101,8 @@ public class Stage {
         int idx = 0;
         // rd of 0 selects index 0. A remainder that reaches exactly 0 stops on the current index
         // rather than moving past it.
-        while (rd > 0 && idx < sums.Length) {
-            rd -= sums[idx];
+        while (rd > 0 && idx < weights.Length) {
+            rd -= weights[idx];
             if (rd > 0) {
                 idx++;
             }
