@@ -21,9 +21,9 @@ public class JewelleryIcon : MonoBehaviour
         UILabel name = t.Find("Name").GetComponent<UILabel>();
         name.depth = depth + 2;
         name.text = GameUtils.getInstance().ColouredName(gear);
-        UILabel num = t.Find("Count").GetComponent<UILabel>();
-        num.depth = depth + 2;
-        num.text = "x" + count;
+        UILabel countLabel = t.Find("Count").GetComponent<UILabel>();
+        countLabel.depth = depth + 2;
+        countLabel.text = "x" + count;
         t.Find("Bg").GetComponent<UIButton>().onClick.Add(new EventDelegate(icon.OnClick));
         return icon;
     }

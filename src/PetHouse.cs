@@ -23,7 +23,7 @@ public class PetHouse : MonoBehaviour
         return ph;
     }
 
-    bool org = false;
+    bool petChanged = false;
 
     /// <summary>
     /// Re-enables a clicked button after one second; ChangePet disables it first so rapid taps
@@ -58,7 +58,7 @@ public class PetHouse : MonoBehaviour
             // shows the new pet without waiting for a reply.
             Swordman.Instance.Pets.p = petId;
             TelsavanSocket.SendMessageSilently(SwordmanCommand.ChangePet(petId));
-            org = true;
+            petChanged = true;
             Load();
         }
         else
@@ -207,7 +207,7 @@ public class PetHouse : MonoBehaviour
                 // Exp encodes class and stars: class = exp / 10 + 1, stars = exp % 10. Example:
                 // exp 27 gives class 3 with 7 stars.
                 int exp = Swordman.Instance.Pets.petExp[x - 1];
-                int cs = exp / 10 + 1;
+                int petClass = exp / 10 + 1;
                 UIGrid grid = gameObject.transform.Find("Pet/Stars/Grid").GetComponent<UIGrid>();
                 // Above 38 the action panel is hidden, so no further growth is offered.
                 if (exp > 38)
@@ -226,7 +226,7 @@ public class PetHouse : MonoBehaviour
                 int cnt = Swordman.Instance.GetJewelleryVolume("31205");
                 // Price grows with class: class 3 costs 15 potions per step. The label shows
                 // price/owned, red when short.
-                _Price = cs * 5;
+                _Price = petClass * 5;
                 gameObject.transform.Find("Pet/Action/potion/icon/Label").GetComponent<UILabel>().text = _Price + "/" + cnt;
 
                 if (cnt < _Price)
@@ -246,7 +246,7 @@ public class PetHouse : MonoBehaviour
                 }
                 grid.Reposition();
                 ShowInfo(x - 1, exp / 10 + 1);
-                gameObject.transform.Find("Pet/Stars/Name").GetComponent<UILabel>().text = TextResource.Instance.Text("pet.class.name." + cs) + " " + TextResource.Instance.Text("pet.name." + (x - 1)) + "(Lv. " + Swordman.Instance.GetLevel() + ")";
+                gameObject.transform.Find("Pet/Stars/Name").GetComponent<UILabel>().text = TextResource.Instance.Text("pet.class.name." + petClass) + " " + TextResource.Instance.Text("pet.name." + (x - 1)) + "(Lv. " + Swordman.Instance.GetLevel() + ")";
             }
             else
             {
@@ -298,7 +298,7 @@ public class PetHouse : MonoBehaviour
         TweenScale tp = gameObject.transform.Find("Pet").GetComponent<TweenScale>();
         tp.SetOnFinished(new EventDelegate.Callback(Exit));
         tp.PlayReverse();
-        if (org)
+        if (petChanged)
         {
             
         }

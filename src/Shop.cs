@@ -83,60 +83,60 @@ public class Shop : MonoBehaviour
                 int dis = GoodsDao.getGoodsDiscount(lid, storeType);
                 Color lightColor = Color.white;
                 lightColor.a = 0.5f;
-                Transform size = _shopPanel.Find("goods/" + (i + 1) + "/Container");
-                size.Find("bg").GetComponent<Id>().id = lid;
+                Transform container = _shopPanel.Find("goods/" + (i + 1) + "/Container");
+                container.Find("bg").GetComponent<Id>().id = lid;
                 if (goods.id < 200)
                 {
                     Skill skill = SkillDao.GetSkill(goods.id);
                     lightColor = this.GetClassColor(3);
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-                    size.Find("name").GetComponent<UILabel>().text = skill.name;
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+                    container.Find("name").GetComponent<UILabel>().text = skill.name;
                 }
                 else if (goods.id == 999)
                 {
                     lightColor = this.GetClassColor(3);
-                    size.Find("name").GetComponent<UILabel>().text = "朱雀";
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+                    container.Find("name").GetComponent<UILabel>().text = "朱雀";
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
                 }
                 else if (goods.id == 998)
                 {
                     lightColor = this.GetClassColor(3);
-                    size.Find("name").GetComponent<UILabel>().text = "青龙";
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+                    container.Find("name").GetComponent<UILabel>().text = "青龙";
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
                 }
                 else if (goods.id == 997)
                 {
                     lightColor = this.GetClassColor(3);
-                    size.Find("name").GetComponent<UILabel>().text = "三清龙灵戒";
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+                    container.Find("name").GetComponent<UILabel>().text = "三清龙灵戒";
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
                 }
                 else if (goods.id == 996)
                 {
                     lightColor = this.GetClassColor(3);
-                    size.Find("name").GetComponent<UILabel>().text = "超值大礼包";
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+                    container.Find("name").GetComponent<UILabel>().text = "超值大礼包";
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
                 }
                 else
                 {
                     GearTemplate gear = GearDao.GetGearTemplateByID(goods.id);
                     lightColor = this.GetClassColor(gear.classLevel);
-                    size.Find("name").GetComponent<UILabel>().text = gear.name;
-                    size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(gear.classLevel);
+                    container.Find("name").GetComponent<UILabel>().text = gear.name;
+                    container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(gear.classLevel);
                 }
                 if (dis == 100)
                 {
-                    size.Find("discount").gameObject.SetActive(false);
+                    container.Find("discount").gameObject.SetActive(false);
                 }
                 else
                 {
-                    size.Find("discount").GetComponent<UISprite>().spriteName = "" + dis;
-                    size.Find("discount").gameObject.SetActive(true);
+                    container.Find("discount").GetComponent<UISprite>().spriteName = "" + dis;
+                    container.Find("discount").gameObject.SetActive(true);
                 }
-                size.Find("lignt").GetComponent<UISprite>().color = lightColor;
-                size.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + goods.icon);
-                size.Find("price").GetComponent<UILabel>().text = "" + goods.price * dis / 100;
-                size.Find("icon").GetComponent<UISprite>().spriteName = getMoneyIcon(goods.token);
-                size.Find("count").GetComponent<UILabel>().text = "" + goods.number;
+                container.Find("lignt").GetComponent<UISprite>().color = lightColor;
+                container.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + goods.icon);
+                container.Find("price").GetComponent<UILabel>().text = "" + goods.price * dis / 100;
+                container.Find("icon").GetComponent<UISprite>().spriteName = getMoneyIcon(goods.token);
+                container.Find("count").GetComponent<UILabel>().text = "" + goods.number;
                 _shopPanel.Find("goods/" + (i + 1)).gameObject.SetActive(true);
             }
         }
@@ -316,9 +316,9 @@ public class Shop : MonoBehaviour
             {
                 skillExp = Alchemy.getNextLvExp(19);
             }
-            int exp2 = StringUtils.GetIntValue(Swordman.Instance.AlchemyExp);
-            exp2 = exp2 > skillExp ? exp2 : skillExp;
-            Swordman.Instance.AlchemyExp = "" + exp2;
+            int alchemyExp = StringUtils.GetIntValue(Swordman.Instance.AlchemyExp);
+            alchemyExp = alchemyExp > skillExp ? alchemyExp : skillExp;
+            Swordman.Instance.AlchemyExp = "" + alchemyExp;
             Goods gd = GoodsDao.getGoodsByLid(lid);
             Skill sk = SkillDao.GetSkill(gd.id);
             text = sk.name;
@@ -545,74 +545,74 @@ public class Shop : MonoBehaviour
         int dis = GoodsDao.getGoodsDiscount(lid, storeType);
         Color lightColor = Color.white;
         lightColor.a = 0.5f;
-        Transform size = _confirmPanel.Find("Container");
-        size.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + goods.icon);
+        Transform container = _confirmPanel.Find("Container");
+        container.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + goods.icon);
         if (goods.id < 200)
         {//技能
             Skill skill = SkillDao.GetSkill(goods.id);
             lightColor = this.GetClassColor(3);
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-            size.Find("name").GetComponent<UILabel>().text = skill.name;
-            size.Find("comment").GetComponent<UILabel>().text = skill.comment;
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+            container.Find("name").GetComponent<UILabel>().text = skill.name;
+            container.Find("comment").GetComponent<UILabel>().text = skill.comment;
         }
         else if (goods.id == 999)
         {
             lightColor = this.GetClassColor(3);
-            size.Find("name").GetComponent<UILabel>().text = "朱雀";
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-            size.Find("comment").GetComponent<UILabel>().text = "购买后可解锁神兽朱雀。";
+            container.Find("name").GetComponent<UILabel>().text = "朱雀";
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+            container.Find("comment").GetComponent<UILabel>().text = "购买后可解锁神兽朱雀。";
         }
         else if (goods.id == 998)
         {
             lightColor = this.GetClassColor(3);
-            size.Find("name").GetComponent<UILabel>().text = "青龙";
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-            size.Find("comment").GetComponent<UILabel>().text = "购买后可解锁神兽青龙。";
+            container.Find("name").GetComponent<UILabel>().text = "青龙";
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+            container.Find("comment").GetComponent<UILabel>().text = "购买后可解锁神兽青龙。";
         }
         else if (goods.id == 996)
         {
             lightColor = this.GetClassColor(3);
-            size.Find("name").GetComponent<UILabel>().text = "超值大礼包";
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-            size.Find("comment").GetComponent<UILabel>().text = "购买后可获得2000真气、10个四级仙石、20个通络丹、20个神兽进化丹、20个器魂丹。。";
+            container.Find("name").GetComponent<UILabel>().text = "超值大礼包";
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+            container.Find("comment").GetComponent<UILabel>().text = "购买后可获得2000真气、10个四级仙石、20个通络丹、20个神兽进化丹、20个器魂丹。。";
         }
         else if (goods.id == 997)
         {
             lightColor = this.GetClassColor(3);
-            size.Find("name").GetComponent<UILabel>().text = "三清龙灵戒";
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
-            size.Find("comment").GetComponent<UILabel>().text = "购买后可解锁法宝三清龙灵戒。";
+            container.Find("name").GetComponent<UILabel>().text = "三清龙灵戒";
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(3);
+            container.Find("comment").GetComponent<UILabel>().text = "购买后可解锁法宝三清龙灵戒。";
         }
         else
         {//其他物品
             GearTemplate gear = GearDao.GetGearTemplateByID(goods.id);
-            size.Find("comment").GetComponent<UILabel>().text = gear.comment;
+            container.Find("comment").GetComponent<UILabel>().text = gear.comment;
             if (!buyBefore)
             {
                 gear = GearDao.GetGearTemplateByID(rid);
                 if (rid > 9999 && rid < 23000)
                 {
-                    size.Find("comment").GetComponent<UILabel>().text = getGearItem();
-                    size.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + this.gear.Icon);
+                    container.Find("comment").GetComponent<UILabel>().text = getGearItem();
+                    container.Find("item").GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + this.gear.Icon);
                 }
             }
             lightColor = this.GetClassColor(gear.classLevel);
-            size.Find("name").GetComponent<UILabel>().text = gear.name;
-            size.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(gear.classLevel);
+            container.Find("name").GetComponent<UILabel>().text = gear.name;
+            container.Find("border").GetComponent<UISprite>().spriteName = this.getClassBorder(gear.classLevel);
         }
         if (dis == 100)
         {
-            size.Find("discount").gameObject.SetActive(false);
+            container.Find("discount").gameObject.SetActive(false);
         }
         else
         {
-            size.Find("discount").GetComponent<UISprite>().spriteName = "" + dis;
-            size.Find("discount").gameObject.SetActive(true);
+            container.Find("discount").GetComponent<UISprite>().spriteName = "" + dis;
+            container.Find("discount").gameObject.SetActive(true);
         }
-        size.Find("lignt").GetComponent<UISprite>().color = lightColor;
+        container.Find("lignt").GetComponent<UISprite>().color = lightColor;
         price = goods.price * dis / 100;
-        size.Find("price").GetComponent<UILabel>().text = "价格:" + price;
-        size.Find("count").GetComponent<UILabel>().text = "" + goods.number;
+        container.Find("price").GetComponent<UILabel>().text = "价格:" + price;
+        container.Find("count").GetComponent<UILabel>().text = "" + goods.number;
         string countStr = getGoodsHave(goods.id);
         List<EventDelegate> eds = new List<EventDelegate>();
         if (!buyBefore)
@@ -637,7 +637,7 @@ public class Shop : MonoBehaviour
             _confirmPanel.Find("ok/Label").GetComponent<UILabel>().text = "购买";
         }
         if (string.IsNullOrEmpty(countStr)) { countStr = "0"; }
-        size.Find("have").GetComponent<UILabel>().text = "已有:" + countStr;
+        container.Find("have").GetComponent<UILabel>().text = "已有:" + countStr;
     }
     /// <summary>
     /// 获取已有物品数量
@@ -658,15 +658,15 @@ public class Shop : MonoBehaviour
         else if (id > 9999 && id < 23000)
         {//装备物品
             List<Gear> gears = Swordman.Instance.GetGears();
-            int num = 0;
+            int ownedCount = 0;
             foreach (Gear g in gears)
             {
                 if (g.GearID == id)
                 {
-                    num++;
+                    ownedCount++;
                 }
             }
-            result = "" + num;
+            result = "" + ownedCount;
         }
         else if (id > 29999 && id < 32000)
         {//徽章不鉴定

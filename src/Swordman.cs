@@ -635,12 +635,12 @@ public class Swordman
         // below uses GetLevel(), which reads Lv and so recomputes from exp.
         ch.Lv = lv;
         ch.AvatorID = 10 + Pets.p;
-        int exp = Pets.petExp[Pets.p];
+        int petExp = Pets.petExp[Pets.p];
         int lvPower = GameUtils.LevelPower(GetLevel());
 
         float rate = 0;
 
-        for (int i= 0; i <= exp;i++)
+        for (int i= 0; i <= petExp;i++)
         {
             if (i<11)
                 rate += 0.05f;
@@ -690,15 +690,15 @@ public class Swordman
 
         //饰品装备提高加成			
 
-        string necklaceCode = pets.GetActivedEquip(GameUtils.GearPostion.Jiezhi);
-        string gardeCode = pets.GetActivedEquip(GameUtils.GearPostion.Xiangliang);
+        string ringCode = pets.GetActivedEquip(GameUtils.GearPostion.Jiezhi);
+        string necklaceCode = pets.GetActivedEquip(GameUtils.GearPostion.Xiangliang);
+        if (!string.IsNullOrEmpty(ringCode))
+        {
+            ch.WearGear(Gear.RecoverFromCode(ringCode));
+        }
         if (!string.IsNullOrEmpty(necklaceCode))
         {
             ch.WearGear(Gear.RecoverFromCode(necklaceCode));
-        }
-        if (!string.IsNullOrEmpty(gardeCode))
-        {
-            ch.WearGear(Gear.RecoverFromCode(gardeCode));
         }
 
         ch.CalcDexAndHp();
