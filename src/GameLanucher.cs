@@ -26,7 +26,7 @@ public class GameLanucher : MonoBehaviour
 	private GameObject _ProcessPanel;
 	private UISlider _processbar;
 
-	private int ZooKeeper;
+	private int StalledChecks;
 	private int DownloadSize;
 	
 	void Awake ()
@@ -287,13 +287,13 @@ public class GameLanucher : MonoBehaviour
 		ResmgrNative.Instance.Update (); 
 		
 		if (DownloadSize == ResmgrNative.Instance.taskState.downloadsize) {			
-			ZooKeeper++;			
+			StalledChecks++;			
 		} else {
-			ZooKeeper = 0;
+			StalledChecks = 0;
 			DownloadSize = ResmgrNative.Instance.taskState.downloadsize;
 		}
 		
-		if (ZooKeeper * 0.2f > 60) {
+		if (StalledChecks * 0.2f > 60) {
 			new UITips().hiddenButton(true).show("网络错误", "游戏更新时发生错误，请稍后再尝试。",new EventDelegate.Callback(Exit));
 			StopCheckUpdateState();
 			return;

@@ -4,15 +4,15 @@ using System.IO;
 
 public class OnlineUpdate : MonoBehaviour {
 	private WWW w;
-	private string remote_xml;
+	private string remoteAddress;
 
 	void Start () 
 	{
-		remote_xml = ConfigDao.getStringValue("online_update_address");
+		remoteAddress = ConfigDao.getStringValue("online_update_address");
 
 		// The coroutine assigns w before its first yield, so w is set before the first poll one
 		// second later.
-		StartCoroutine(OnlineUpdateReource(remote_xml));
+		StartCoroutine(OnlineUpdateReource(remoteAddress));
 		InvokeRepeating("CheckProcess",1f, 1f);
 
 	}
@@ -31,7 +31,7 @@ public class OnlineUpdate : MonoBehaviour {
 		else 
 		{
 			// Clearing w and cancelling the repeat stop later polls from reading a null download.
-			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, remote_xml.Substring(remote_xml.LastIndexOf('/') + 1)),w.bytes);
+			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, remoteAddress.Substring(remoteAddress.LastIndexOf('/') + 1)),w.bytes);
 			w = null;
 			Debug.Log("is done.");
 			CancelInvoke("CheckProcess");

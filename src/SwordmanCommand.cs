@@ -69,12 +69,12 @@ public class SwordmanCommand : CommandBase
     public static MessageStructure GetPvpTop20() {
         return CreateMessageStructureWithTokenAndNullMessage("w031");
     }
-    public static MessageStructure CostSomething(int type, int cos) 
+    public static MessageStructure CostSomething(int type, int cost) 
     {
         MessageStructure m = CreateMessageStructureWithTokenAndNullMessage("x999");
         JsonData json = new JsonData();
         json["t"] = type;
-        json["c"] = cos;
+        json["c"] = cost;
         m.m =  RC4.EncodeHex(json.ToJson(), UserInfo.rc4);
         return m;
     }

@@ -269,8 +269,8 @@ public class SwordmanCommandHandler
         if (!string.IsNullOrEmpty(g))
         {
             // Gear codes are joined by '#'; empty pieces, e.g. from a trailing '#', are skipped.
-            string[] gods = g.Split('#');
-            foreach (string gc in gods)
+            string[] gearCodes = g.Split('#');
+            foreach (string gc in gearCodes)
             {
                 if (string.IsNullOrEmpty(gc))
                 {
@@ -336,8 +336,8 @@ public class SwordmanCommandHandler
         string g = result.GetStringValue("g");
         if (!string.IsNullOrEmpty(g))
         {
-            string[] gods = g.Split('#');
-            foreach (string gc in gods)
+            string[] gearCodes = g.Split('#');
+            foreach (string gc in gearCodes)
             {
                 if (string.IsNullOrEmpty(gc))
                 {
@@ -481,72 +481,72 @@ public class SwordmanCommandHandler
         Swordman.Instance.Pets.petEquips = LitJson.JsonMapper.ToObject<string[]>(msg["pt"]["petEquips"].ToJson());
 
         string ep = result.GetStringValue("ep");
-        int[] exp = StringUtils.StringToIntArray(ep);
+        int[] extPower = StringUtils.StringToIntArray(ep);
 
         // Positions in "ep" map to fixed stats in this order; extra entries past index 11 are
         // ignored and missing ones keep their old value.
-        for (int i = 0; i < exp.Length; i++)
+        for (int i = 0; i < extPower.Length; i++)
         {
             switch (i)
             {
                 case (0):
                     {
-                        Swordman.Instance.ExtPower.ExtMinDex = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtMinDex = extPower[i].ToString();
                         break;
                     }
                 case (1):
                     {
-                        Swordman.Instance.ExtPower.ExtMaxDex = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtMaxDex = extPower[i].ToString();
                         break;
                     }
                 case (2):
                     {
-                        Swordman.Instance.ExtPower.ExtHp = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtHp = extPower[i].ToString();
                         break;
                     }
                 case (3):
                     {
-                        Swordman.Instance.ExtPower.ExtSpeed = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtSpeed = extPower[i].ToString();
                         break;
                     }
                 case (4):
                     {
-                        Swordman.Instance.ExtPower.ExtSkill = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtSkill = extPower[i].ToString();
                         break;
                     }
                 case (5):
                     {
-                        Swordman.Instance.ExtPower.ExtAtk = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtAtk = extPower[i].ToString();
                         break;
                     }
                 case (6):
                     {
-                        Swordman.Instance.ExtPower.ExtDef = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtDef = extPower[i].ToString();
                         break;
                     }
                 case (7):
                     {
-                        Swordman.Instance.ExtPower.ExtStamina = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtStamina = extPower[i].ToString();
                         break;
                     }
                 case (8):
                     {
-                        Swordman.Instance.ExtPower.ExtCrt = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtCrt = extPower[i].ToString();
                         break;
                     }
                 case (9):
                     {
-                        Swordman.Instance.ExtPower.ExtDodge = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtDodge = extPower[i].ToString();
                         break;
                     }
                 case (10):
                     {
-                        Swordman.Instance.ExtPower.ExtHit = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtHit = extPower[i].ToString();
                         break;
                     }
                 case (11):
                     {
-                        Swordman.Instance.ExtPower.ExtPvp = exp[i].ToString();
+                        Swordman.Instance.ExtPower.ExtPvp = extPower[i].ToString();
                         break;
                     }
                 default:
@@ -574,10 +574,10 @@ public class SwordmanCommandHandler
         }
 
 
-        TelsavanJson mailCount = new TelsavanJson(msg);
-        Swordman.Instance.MailCount = mailCount.GetIntValue("m");
+        TelsavanJson result = new TelsavanJson(msg);
+        Swordman.Instance.MailCount = result.GetIntValue("m");
         // The same message also carries the mail count and the latest news time.
-        Swordman.Instance.LastFlashNews =  mailCount.GetIntValue("t");
+        Swordman.Instance.LastFlashNews =  result.GetIntValue("t");
         return string.Empty;
     }
 }

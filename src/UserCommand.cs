@@ -170,19 +170,19 @@ public class UserCommand : CommandBase
     	return ms;
     }
 
-    public static MessageStructure sendMsg(string msgC)
+    public static MessageStructure sendMsg(string content)
     {
         MessageStructure ms = CreateMessageStructureWithTokenAndNullMessage("u017");
         JsonData json = new JsonData();
-        json["m"] = msgC;
+        json["m"] = content;
         ms.m = json.ToJson();
         return ms;
     }
-    public static MessageStructure voucher(string msgC)
+    public static MessageStructure voucher(string voucherCode)
     {
         MessageStructure ms = CreateMessageStructureWithTokenAndNullMessage("u018");
         JsonData json = new JsonData();
-        json["s"] = msgC;
+        json["s"] = voucherCode;
         ms.m = json.ToJson();
         return ms;
     }

@@ -89,8 +89,8 @@ public class UserCommandHandler
     private static string iosIAPMessageSendComfirm(JsonData msg)
     {
         //成功返回移除
-        TelsavanJson ry = new TelsavanJson(msg);
-        int tid = ry.GetIntValue("tid");
+        TelsavanJson result = new TelsavanJson(msg);
+        int tid = result.GetIntValue("tid");
         // Only a positive trade id removes the stored record, so a confirmed purchase is not sent
         // again.
         if(tid>0)
