@@ -172,13 +172,13 @@ public class PlayerInfo : MonoBehaviour
 
     public void ShowSoulBuffer()
     {
-        int i = Swordman.Instance.GetSoul();
+        int soul = Swordman.Instance.GetSoul();
         string desc = string.Empty;
-        if (i > 0)
+        if (soul > 0)
         {
             // The buff shown is 50 times LevelPower of the soul level; a soul of 0 or less gets
             // the "none" text.
-            desc = TextResource.Instance.FormatedText("soul.des", TextResource.Instance.Text("soul.text." + i),(50 * GameUtils.LevelPower(i)).ToString());
+            desc = TextResource.Instance.FormatedText("soul.des", TextResource.Instance.Text("soul.text." + soul),(50 * GameUtils.LevelPower(soul)).ToString());
         }
         else
         {

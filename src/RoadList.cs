@@ -87,13 +87,13 @@ public class RoadList : MonoBehaviour {
 				road.transform.Find("rewardL").gameObject.SetActive(false);
 			}
 			
-			bool go1 = isFull(ro);
+			bool claimable = isFull(ro);
 			
 			UILabel stLabel = road.transform.Find("Status").GetComponent<UILabel>();
 			road.transform.GetComponent<UIButton>();
 			TweenAlpha tweenA = road.transform.Find("Status").GetComponent<TweenAlpha>();
 			
-			if(go1){
+			if(claimable){
 				stLabel.text = "可领取";
 				tweenA.enabled = true;
 				stLabel.color = Color.green;
@@ -112,8 +112,8 @@ public class RoadList : MonoBehaviour {
 	public void clickRoad(GameObject go){
 		int i = int.Parse(go.name);
 		Roads ro = RoadsDao.getRoads(i+1,Swordman.Instance.Roads[i]+1);
-		bool go1 = isFull(ro);
-				if(go1)
+		bool claimable = isFull(ro);
+				if(claimable)
 				{
 					if(ro.rule == 7){
 						Swordman.Instance.Coin = StringUtils.IncreaseIntValue(Swordman.Instance.Coin, -ro.n*10);
@@ -191,12 +191,12 @@ public class RoadList : MonoBehaviour {
 				go.transform.Find("rewardL").gameObject.SetActive(true);
 			}
 			
-			bool go1 = isFull(ro);
+			bool claimable = isFull(ro);
 			
 			UILabel stLabel = go.transform.Find("Status").GetComponent<UILabel>();
 			go.transform.GetComponent<UIButton>();
 			TweenAlpha tweenA = go.transform.Find("Status").GetComponent<TweenAlpha>();
-			if(go1){
+			if(claimable){
 				stLabel.text = "可领取";
 				tweenA.enabled = true;
 				stLabel.color = Color.green;
@@ -229,38 +229,38 @@ public class RoadList : MonoBehaviour {
 	/// claimable.
 	/// </summary>
 	private bool isFull(Roads roads){
-		bool go = false;
+		bool claimable = false;
 		switch(roads.rule)
 		{
 		case 0:
-			go = Swordman.Instance.Roads[0] == 0;
+			claimable = Swordman.Instance.Roads[0] == 0;
 			break;
 		case 1:
-			go = Swordman.Instance.GetVIP() >= roads.n;
+			claimable = Swordman.Instance.GetVIP() >= roads.n;
 			break;
 		case 2:
-			go = StringUtils.GetIntValue(Swordman.Instance.Step) >= roads.n;
+			claimable = StringUtils.GetIntValue(Swordman.Instance.Step) >= roads.n;
 			break;
 		case 3:
-			go = Swordman.Instance.Roads[3] < Swordman.Instance.Roads[7];
+			claimable = Swordman.Instance.Roads[3] < Swordman.Instance.Roads[7];
 			break;
 		case 4:
-			go = Swordman.Instance.Jinmai[7] >= roads.n;
+			claimable = Swordman.Instance.Jinmai[7] >= roads.n;
 			break;
 		case 5:
-			go = Swordman.Instance.Jinmai[8] >= roads.n;
+			claimable = Swordman.Instance.Jinmai[8] >= roads.n;
 			break;
 		case 6:
 			break;
 		case 7:
-			go = (StringUtils.GetIntValue(Swordman.Instance.Coin) >= roads.n*10
+			claimable = (StringUtils.GetIntValue(Swordman.Instance.Coin) >= roads.n*10
 				&& StringUtils.GetIntValue(Swordman.Instance.Power) >= roads.n);
 			break;
 		case 8:
-			go = Swordman.Instance.vipTtl>Global.getServerTimestamp();
+			claimable = Swordman.Instance.vipTtl>Global.getServerTimestamp();
 			break;
 		}
-		return go;
+		return claimable;
 	}
 	
 	public void close(){

@@ -28,7 +28,7 @@ public class Xiulian : MonoBehaviour
     public static string matchedName;
     public static int school;
     public static List<string> msgs = new List<string>();
-    private int mapCount;
+    private int matchTries;
 
     private void Awake()
     {
@@ -63,7 +63,7 @@ public class Xiulian : MonoBehaviour
         second = 0;
         current = new int[4];
         all = new int[4];
-        mapCount = 0;
+        matchTries = 0;
         weight[0] = StringUtils.GetIntValue(wBase[0].ToString()) + (Swordman.Instance.GetLevel() - 25)*25;
         weight[1] = StringUtils.GetIntValue(wBase[1].ToString()) - (Swordman.Instance.GetLevel() - 25)*25;
         weight[2] = StringUtils.GetIntValue(wBase[2].ToString());
@@ -179,7 +179,7 @@ public class Xiulian : MonoBehaviour
     {
         gameObject.transform.Find("update/load").gameObject.SetActive(true);
         mode = 4;
-        mapCount = 0;
+        matchTries = 0;
         InvokeRepeating("matching", 0.1f, 5f);
     }
 
@@ -259,7 +259,7 @@ public class Xiulian : MonoBehaviour
         if (mode == 1 || mode == 2)
         {
             int index = GoodsDao.getRandomId(weight);
-            int eg = 0;
+            int gain = 0;
             int count = 0;
             string str = string.Empty;
             if (mode == 2)
@@ -274,31 +274,31 @@ public class Xiulian : MonoBehaviour
             switch (index)
             {
                 case 0:
-                    eg = count;
+                    gain = count;
                     str = "[00FFD9]真气+";
-                    Swordman.Instance.Power = StringUtils.IncreaseIntValue(Swordman.Instance.Power, eg);
+                    Swordman.Instance.Power = StringUtils.IncreaseIntValue(Swordman.Instance.Power, gain);
                     break;
                 case 1:
                     count -= 10;
-                    eg = (Swordman.Instance.GetLevel() - 25) * 3 + count + r.Next(11);
+                    gain = (Swordman.Instance.GetLevel() - 25) * 3 + count + r.Next(11);
                     str = "[0000FF]铜币+";
-                    Swordman.Instance.Coin = StringUtils.IncreaseIntValue(Swordman.Instance.Coin, eg);
+                    Swordman.Instance.Coin = StringUtils.IncreaseIntValue(Swordman.Instance.Coin, gain);
                     break;
                 case 2:
-                    eg = count;
+                    gain = count;
                     str = "[9900CC]宝玉+";
-                    Swordman.Instance.Cash = StringUtils.IncreaseIntValue(Swordman.Instance.Cash, eg);
+                    Swordman.Instance.Cash = StringUtils.IncreaseIntValue(Swordman.Instance.Cash, gain);
                     break;
                 case 3:
                     count -= 10;
-                    eg = (Swordman.Instance.GetLevel() - 10) * 2 + count + r.Next(11);
+                    gain = (Swordman.Instance.GetLevel() - 10) * 2 + count + r.Next(11);
                     str = "[990000]历练值+";
-                    Swordman.Instance.Exp = string.Empty + (StringUtils.GetIntValue(Swordman.Instance.Exp) + eg);
+                    Swordman.Instance.Exp = string.Empty + (StringUtils.GetIntValue(Swordman.Instance.Exp) + gain);
                     break;
             }
-            current[index] += eg;
-            all[index] += eg;
-            str += eg + "[-]";
+            current[index] += gain;
+            all[index] += gain;
+            str += gain + "[-]";
 
             _result.gameObject.SetActive(true);
             setGetThing(index);
@@ -411,7 +411,7 @@ public class Xiulian : MonoBehaviour
             hideMatching();
             initDouble();
         }
-        else if (mapCount > 6)
+        else if (matchTries > 6)
         {
             hideMatching();
             new UITips(gameObject).show("提示", "未匹配到双修对象，请稍后再试！");
@@ -420,7 +420,7 @@ public class Xiulian : MonoBehaviour
         else
         {
             TelsavanSocket.SendMessageSilently(UserCommand.matching());
-            mapCount += 1;
+            matchTries += 1;
         }
     }
 
